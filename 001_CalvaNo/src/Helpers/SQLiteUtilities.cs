@@ -8,12 +8,12 @@ namespace CalvaNo.Helpers
         /// Although not realy necessry, encapsullating this function will provide an alternative in the future
         /// instead of adding a comma to the end of the fldNm.
         /// </summary>
-        public static void AddFldNm(StringBuilder sb, string fldNm, bool prependComma = true)
+        public static void AddFldNm(this StringBuilder sb, string fldNm, bool prependComma = true)
         {
             sb.Append((prependComma ? "," : "") + fldNm);
         }
 
-        public static void AddStringValue(StringBuilder sb, string value, bool prependComma = true)
+        public static void AddStringValue(this StringBuilder sb, string value, bool prependComma = true)
         {
             if (value != null)
             {
@@ -22,7 +22,7 @@ namespace CalvaNo.Helpers
             }
         }
 
-        public static void AddIntValue(StringBuilder sb, long value, bool prependComma = true)
+        public static void AddIntValue(this StringBuilder sb, long value, bool prependComma = true)
         {
             sb.Append((prependComma ? "," : "") + value.ToString());
         }

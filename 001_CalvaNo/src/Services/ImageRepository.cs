@@ -77,7 +77,7 @@ namespace CalvaNo.Services
             return await SermonNotesAPI.GetAzureImageStringAsync<string>("/api/" + controllerNm + "/ImgBlobSasUri?imgNm=" + imgNm);
         }
 
-        public byte[] ResizeAndGetImgAsByteArray(Stream stream, float? width, float? height)
+        public byte[] ResizeAndGetImgAsByteArray(Stream stream, float? width = null, float? height = null)
         {
             using (MemoryStream memStream = new MemoryStream())
             {

@@ -19,7 +19,7 @@ namespace CalvaNo.UserControls
             Content = p.Content;
 
             // Visibility tracks the given binding, resolved against this frame's BindingContext.
-            SetBinding(IsVisibleProperty, p.BindingProperty);
+            this.SetBinding(IsVisibleProperty, p.BindingProperty);
         }
     }
 }

@@ -1,6 +1,5 @@
 using CalvaNo.Helpers;
 using System;
-using System.ComponentModel.DataAnnotations;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -6,7 +6,6 @@ using Xamarin.Forms;
 
 using CalvaNo.Models;
 using CalvaNo.Helpers;
-using CalvaNo.Helpers.Exceptions;
 using CalvaNo.Services;
 using CalvaNo.Services.Interfaces;
 

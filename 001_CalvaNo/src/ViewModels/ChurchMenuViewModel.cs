@@ -8,6 +8,15 @@ namespace CalvaNo.ViewModels
 {
     public class ChurchMenuViewModel : BaseViewModel
     {
+        // MainPage's tab indexes (Messages is the Notes tab).
+        public enum TabIdxEnum
+        {
+            Church = 0,
+            Messages = 1,
+            Profile = 2,
+            Website = 0     // there is no Website tab, so it shows the Church tab
+        }
+
         Church _church;
         public Church Church 
         { 

@@ -1,4 +1,3 @@
-using CalvaNo.GlobalResources;
 using CalvaNo.ViewModels;
 using System;
 using Xamarin.Forms;

@@ -26,7 +26,7 @@ namespace CalvaNo.Views
             // hidden below.
             On<iOS>().SetUseSafeArea(true);
 
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
         }
 
         //in order for ViewModel MessagingCenter Subscriptions to work

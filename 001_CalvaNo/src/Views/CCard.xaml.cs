@@ -31,7 +31,7 @@ namespace CalvaNo.Views
 			On<iOS>().SetUseSafeArea(true);
 
             //Hide built in NavigationBar because using Custom
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
 		}
 
 		async void InitialQuestions()

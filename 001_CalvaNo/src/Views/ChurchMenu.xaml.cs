@@ -19,7 +19,7 @@ namespace CalvaNo.Views
             InitializeComponent();
             BindingContext = _vm;
             this.On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
         }
 
         protected override void OnAppearing()
@@ -129,7 +129,7 @@ namespace CalvaNo.Views
             // Parent.Parent is cast straight to TabbedPage, so this page must sit inside a
             // NavigationPage that is a child of a TabbedPage; any other hosting throws
             // InvalidCastException. idx must be a valid Children index.
-            TabbedPage tp = (TabbedPage)Parent.Parent;
+            Xamarin.Forms.TabbedPage tp = (Xamarin.Forms.TabbedPage)Parent.Parent;
             tp.CurrentPage = tp.Children[idx];
         }
     }

@@ -28,7 +28,7 @@ namespace CalvaNo.Views {
             // details at https://github.com/xamarin/Xamarin.Forms/blob/master/Xamarin.Forms.Xaml/iOSSpecificExtension.cs
             this.On<iOS>().SetUseSafeArea(true);
 
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
         }
 
         protected override void OnAppearing()

@@ -30,7 +30,7 @@ namespace CalvaNo.Views
 
             this.BindingContext = _vm;
             On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
         }
 
         //The methods below manage subscribing the various pages notification events. The

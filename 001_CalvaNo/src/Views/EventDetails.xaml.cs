@@ -42,7 +42,7 @@ namespace CalvaNo.Views
             // text.
             if (e.NewTextValue.Length > 0 && !int.TryParse(e.NewTextValue, out result))
             {
-                ((Entry)sender).Text = e.OldTextValue;
+                ((Xamarin.Forms.Entry)sender).Text = e.OldTextValue;
             }
         }
 

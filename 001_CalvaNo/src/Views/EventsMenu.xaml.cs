@@ -22,7 +22,7 @@ namespace CalvaNo.Views
             InitializeComponent();
             BindingContext = _vm;
             this.On<iOS>().SetUseSafeArea(true);
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
 
         }
         protected override void OnAppearing()

@@ -19,7 +19,7 @@ namespace CalvaNo.Views
 
             On<iOS>().SetUseSafeArea(true);
             // The custom cancel/save toolbar replaces the navigation bar.
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
         }
 
         protected override void OnAppearing()

@@ -15,7 +15,7 @@ namespace CalvaNo.Views
             InitializeComponent();
             this.BindingContext = new NotificationSettingsViewModel();
             On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
         }
 
         protected override void OnAppearing()

@@ -20,7 +20,7 @@ namespace CalvaNo.Views
 			InitializeComponent ();
 			this.BindingContext = _vm;
 			On<iOS>().SetUseSafeArea(true);
-			NavigationPage.SetHasNavigationBar(this, false);
+			Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
 		}
 
 		protected override void OnAppearing()

@@ -8,7 +8,6 @@ using CalvaNo.Models;
 using System.ComponentModel;
 using CalvaNo.Services;
 using Plugin.Connectivity;
-using CalvaNo.Databases;
 using CalvaNo.Helpers;
 
 namespace CalvaNo.Views

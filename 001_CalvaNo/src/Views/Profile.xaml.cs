@@ -23,7 +23,7 @@ namespace CalvaNo.Views
 			InitializeComponent();
             BindingContext = _vm;
 			On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
 		}
 		async void InitialQuestions()
 		{

@@ -18,7 +18,7 @@ namespace CalvaNo.Views
             InitializeComponent();
             BindingContext = _vm = new SearchSermonsViewModel();
             On<iOS>().SetUseSafeArea(true);
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
         }
 
         protected override void OnAppearing()

@@ -4,7 +4,6 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
-using CalvaNo.Clases;
 using CalvaNo.ViewModels;
 using CalvaNo.Helpers;
 using CalvaNo.Models;
@@ -29,7 +28,7 @@ namespace CalvaNo.Views
             
             BindingContext = _vm = new SermonsMenuViewModel(false);
             On<iOS>().SetUseSafeArea(true);
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
         }
 
         protected override void OnAppearing()

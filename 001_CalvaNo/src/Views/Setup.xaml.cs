@@ -6,7 +6,6 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using CalvaNo.Services.Interfaces;
-using CalvaNo.Services.Models;
 
 namespace CalvaNo.Views
 {

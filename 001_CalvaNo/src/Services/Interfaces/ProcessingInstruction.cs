@@ -100,7 +100,7 @@ namespace CalvaNo.Services.Interfaces
         /// <summary>
         /// Null width or height leaves that dimension to the resizer.
         /// </summary>
-        byte[] ResizeAndGetImgAsByteArray(System.IO.Stream stream, float? width, float? height);
+        byte[] ResizeAndGetImgAsByteArray(System.IO.Stream stream, float? width = null, float? height = null);
         Task SaveToLocalImgAsync(string baseURL, string imgNm);
         /// <summary>
         /// Returns the name or address under which the uploaded image was stored.
