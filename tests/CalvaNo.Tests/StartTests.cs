@@ -6,14 +6,14 @@ using Xunit;
 
 namespace CalvaNo.Tests
 {
-    public class StartTests
+    public class StartTests : PhoneTest
     {
         [Fact]
         public void FirstStartShowsSetupWithoutTheAppleButton()
         {
-            var app = TestPhone.Start();
+            Start();
 
-            var screen = Screen.Read(app);
+            var screen = Screen.Read(App);
 
             Assert.Equal("page: Setup", screen[0]);
             Assert.Contains("Continue with Facebook", screen);
@@ -25,7 +25,7 @@ namespace CalvaNo.Tests
         [Fact]
         public void EveryPageOfTheAppIsBuilt()
         {
-            TestPhone.Start();
+            Start();
             var pages = typeof(App).Assembly.GetTypes()
                 .Where(t => typeof(Page).IsAssignableFrom(t) && !t.IsAbstract && t.Namespace == "CalvaNo.Views")
                 .ToList();
@@ -35,10 +35,20 @@ namespace CalvaNo.Tests
                 var ctor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).First();
                 var args = ctor.GetParameters().Select(p =>
                     p.ParameterType == typeof(string) ? "1" : Activator.CreateInstance(p.ParameterType)).ToArray();
-                var page = (Page)ctor.Invoke(args);
-                Assert.NotNull(page);
+                Assert.NotNull(ctor.Invoke(args));
             }
-            Assert.True(pages.Count >= 30, $"only {pages.Count} pages");
+            Assert.True(pages.Count >= 32, $"only {pages.Count} pages");
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task AfterSignInTheNextStartShowsTheTabs()
+        {
+            await StartSignedIn();
+
+            var screen = Screen.Read(App);
+
+            Assert.Equal("page: ChurchMenu", screen[0]);
+            Assert.Equal("tabs: Church, Notes, Profile", screen[1]);
         }
     }
 }

@@ -254,7 +254,8 @@ namespace CalvaNo.Services
 				AddFldNm(sb, "FontStyle", n.FontStyle != null);
 				AddFldNm(sb, "FontColor", n.FontColor != null);
 				AddFldNm(sb, "BGColor", n.BGColor != null);
-				sb.Append(",FragType) VALUES (");
+				AddFldNm(sb, "FragType", n.FragType != null);
+				sb.Append(") VALUES (");
                 
 				sb.Append(sermonID);
 				AddIntValue(sb, n.NoteOrder);
