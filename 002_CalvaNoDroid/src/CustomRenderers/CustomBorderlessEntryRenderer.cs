@@ -3,7 +3,7 @@ using CalvaNo.Droid.CustomRenderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(Entry), typeof(CustomBorderlessEntryRenderer))]
+[assembly: ExportRenderer(typeof(CalvaNo.Helpers.CustomBorderlessEntry), typeof(CustomBorderlessEntryRenderer))]
 namespace CalvaNo.Droid.CustomRenderers
 {
     internal class CustomBorderlessEntryRenderer : EntryRenderer

@@ -5,7 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Button = Xamarin.Forms.Button;
 
-[assembly: ExportRenderer(typeof(Button), typeof(CustomButtonRenderer))]
+[assembly: ExportRenderer(typeof(CalvaNo.Helpers.CustomButton), typeof(CustomButtonRenderer))]
 namespace CalvaNo.Droid.CustomRenderers
 {
     public class CustomButtonRenderer : ButtonRenderer

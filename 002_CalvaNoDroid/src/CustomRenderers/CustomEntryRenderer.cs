@@ -4,7 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Color = Android.Graphics.Color;
 
-[assembly: ExportRenderer(typeof(Entry), typeof(CustomEntryRenderer))]
+[assembly: ExportRenderer(typeof(CalvaNo.Helpers.CustomEntry), typeof(CustomEntryRenderer))]
 namespace CalvaNo.Droid.CustomRenderers
 {
     public class CustomEntryRenderer : EntryRenderer

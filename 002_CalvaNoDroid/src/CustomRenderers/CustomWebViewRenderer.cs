@@ -9,7 +9,7 @@ using Exception = System.Exception;
 using String = System.String;
 using WebView = Android.Webkit.WebView;
 
-[assembly: ExportRenderer(typeof(Xamarin.Forms.WebView), typeof(CustomWebViewRenderer))]
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CalvaNo.Helpers.CustomWebView), typeof(CustomWebViewRenderer))]
 namespace CalvaNo.Droid.CustomRenderers
 {
     using App = Xamarin.Forms.Application;
@@ -42,10 +42,23 @@ namespace CalvaNo.Droid.CustomRenderers
 
             GenerateStringContent();
         }
+        protected override void OnElementPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            // Notes sets its HtmlWebViewSource after an asynchronous load. It is loaded here, as
+            // on the first attach, and not a second time by the base renderer.
+            if (e.PropertyName == Xamarin.Forms.WebView.SourceProperty.PropertyName && Element.Source is HtmlWebViewSource)
+            {
+                GenerateStringContent();
+                return;
+            }
+            base.OnElementPropertyChanged(sender, e);
+        }
         private void GenerateStringContent()
         {
-            var stringContent = ((CustomWebView)Element).Source;
-            Control.LoadDataWithBaseURL(null, stringContent, "text/html; charset=utf-8", "UTF-8", null);
+            // The page names its fonts and zalvitiaMobileEditor.js relative to the Assets folder.
+            var stringContent = (Element.Source as HtmlWebViewSource)?.Html;
+            if (stringContent != null)
+                Control.LoadDataWithBaseURL("file:///android_asset/", stringContent, "text/html; charset=utf-8", "UTF-8", null);
         }
     }
 

@@ -4,7 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Label = Xamarin.Forms.Label;
 
-[assembly: ExportRenderer(typeof(Label), typeof(FontAwesomeIconRenderer))]
+[assembly: ExportRenderer(typeof(CalvaNo.Helpers.FontAwesomeIcon), typeof(FontAwesomeIconRenderer))]
 namespace CalvaNo.Droid.CustomRenderers
 {
     public class FontAwesomeIconRenderer : LabelRenderer

@@ -4,7 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Label = Xamarin.Forms.Label;
 
-[assembly: ExportRenderer(typeof(Label), typeof(LabelLatoBlackRenderer))]
+[assembly: ExportRenderer(typeof(CalvaNo.Helpers.LabelLatoBlack), typeof(LabelLatoBlackRenderer))]
 namespace CalvaNo.Droid.CustomRenderers
 {
     public class LabelLatoBlackRenderer : LabelRenderer

@@ -4,7 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Label = Xamarin.Forms.Label;
 
-[assembly: ExportRenderer(typeof(Label), typeof(LabelLatoBoldItalicRenderer))]
+[assembly: ExportRenderer(typeof(CalvaNo.Helpers.LabelLatoBoldItalic), typeof(LabelLatoBoldItalicRenderer))]
 namespace CalvaNo.Droid.CustomRenderers
 {
 	public class LabelLatoBoldItalicRenderer : LabelRenderer

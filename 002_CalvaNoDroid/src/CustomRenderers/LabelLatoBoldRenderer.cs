@@ -4,7 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Label = Xamarin.Forms.Label;
 
-[assembly: ExportRenderer(typeof(Label), typeof(LabelLatoBoldRenderer))]
+[assembly: ExportRenderer(typeof(CalvaNo.Helpers.LabelLatoBold), typeof(LabelLatoBoldRenderer))]
 namespace CalvaNo.Droid.CustomRenderers
 {
     public class LabelLatoBoldRenderer : LabelRenderer

@@ -4,7 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Label = Xamarin.Forms.Label;
 
-[assembly: ExportRenderer(typeof(Label), typeof(LabelLatoItalicRenderer))]
+[assembly: ExportRenderer(typeof(CalvaNo.Helpers.LabelLatoItalic), typeof(LabelLatoItalicRenderer))]
 namespace CalvaNo.Droid.CustomRenderers
 {
 	public class LabelLatoItalicRenderer : LabelRenderer

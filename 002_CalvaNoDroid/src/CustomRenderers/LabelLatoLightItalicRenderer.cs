@@ -4,7 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Label = Xamarin.Forms.Label;
 
-[assembly: ExportRenderer(typeof(Label), typeof(LabelLatoLightItalicRenderer))]
+[assembly: ExportRenderer(typeof(CalvaNo.Helpers.LabelLatoLightItalic), typeof(LabelLatoLightItalicRenderer))]
 namespace CalvaNo.Droid.CustomRenderers
 {
 	public class LabelLatoLightItalicRenderer : LabelRenderer

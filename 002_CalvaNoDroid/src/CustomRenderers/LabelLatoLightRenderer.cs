@@ -4,7 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Label = Xamarin.Forms.Label;
 
-[assembly: ExportRenderer(typeof(Label), typeof(LabelLatoLightRenderer))]
+[assembly: ExportRenderer(typeof(CalvaNo.Helpers.LabelLatoLight), typeof(LabelLatoLightRenderer))]
 namespace CalvaNo.Droid.CustomRenderers
 {
     public class LabelLatoLightRenderer : LabelRenderer

@@ -4,7 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Label = Xamarin.Forms.Label;
 
-[assembly: ExportRenderer(typeof(Label), typeof(LabelLatoRegularRenderer))]
+[assembly: ExportRenderer(typeof(CalvaNo.Helpers.LabelLatoRegular), typeof(LabelLatoRegularRenderer))]
 namespace CalvaNo.Droid.CustomRenderers
 {
     public class LabelLatoRegularRenderer : LabelRenderer
