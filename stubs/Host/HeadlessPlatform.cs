@@ -46,7 +46,7 @@ namespace CalvaNo.Host
             DependencyService.Register<IOAuthGoogle, GoogleSignIn>();
             DependencyService.Register<IImageHandler, ImageHandler>();
 
-            var owner = new object();
+            var owner = Dialogs; // a live owner: MessagingCenter holds subscribers weakly, and a collected one gets nothing
             MessagingCenter.Subscribe<Page, AlertArguments>(owner, Page.AlertSignalName, (p, a) =>
             {
                 var answer = AnswerAlert(a);

@@ -36,8 +36,12 @@ namespace CalvaNo.Host
                 case Entry e when !string.IsNullOrEmpty(e.Placeholder): into.Add(e.Placeholder); break;
             }
             if (element is ListView list)
+            {
+                if (list.Header is Element header)
+                    Texts(header, into);
                 foreach (var cell in ((ITemplatedItemsView<Cell>)list).TemplatedItems)
                     Texts(cell is ViewCell vc ? vc.View : cell, into);
+            }
             foreach (var child in ((IElementController)element).LogicalChildren)
                 Texts(child, into);
             return into;

@@ -35,6 +35,8 @@ namespace CalvaNo.Tests
 
         public async Task DisposeAsync()
         {
+            // The app's pages load in async void methods: let them finish before the server goes.
+            await TestPhone.Until(() => App == null || !(Top?.BindingContext is ViewModels.BaseViewModel vm && vm.IsBusy), 10).ContinueWith(_ => { });
             await Task.Delay(200);
             await Server.StopAsync();
             await Server.DisposeAsync();
@@ -54,8 +56,10 @@ namespace CalvaNo.Tests
             await Until(() => Top is Views.EmailSignIn);
             TestPhone.Enter(Top, "Password", password);
             TestPhone.Tap(Top, "Sign In");
-            await Until(() => Top is Views.ChurchMenu);
-            return Start(StandIn.DataFolder);
+            await Until(() => Top is Views.ChurchMenu page && !((ViewModels.BaseViewModel)page.BindingContext).IsBusy);
+            Start(StandIn.DataFolder);
+            await Until(() => Top is Views.ChurchMenu page && !((ViewModels.BaseViewModel)page.BindingContext).IsBusy);
+            return App;
         }
 
         /// <summary>Waits until the app has done what the test waits for; on time-out, says what the screen shows.</summary>
