@@ -49,6 +49,7 @@ namespace CalvaNo.Services
                 IsMarried = Settings.IsMarried,
                 SpouseEmail = Settings.SpouseEmail,
                 ImgName = Settings.ImgName,
+                ImgURL = Settings.ImgURL,
                 PW = Settings.PW,
                 AuthMethod = Settings.AuthMethod,
                 AppleUserID = Settings.AppleUserID
