@@ -20,7 +20,7 @@ namespace CalvaNo.Services
         /// Both stored lists are separated by "^^". The word list is read once, when the repository
         /// is created, so later changes to Settings.BannedText are not seen by this instance.
         /// </summary>
-        private List<String> _badwords = Settings.BannedText.Split(new string[] { "^^" }, StringSplitOptions.None).ToList();
+        private List<String> _badwords = Settings.BannedText.Split(new string[] { "^^" }, StringSplitOptions.RemoveEmptyEntries).ToList();
 
         #region IBannedTextRepository implementation
         public Boolean HasBannedText(String data)
@@ -110,7 +110,7 @@ namespace CalvaNo.Services
             // "G0d   d4mn" becomes "god damn". Phrases must be stored in that normalised lowercase
             // form.
             var cEntered = sbDest.ToString();
-            var banned = CalvaNo.Helpers.Settings.BannedPhrases.Split(new string[] { "^^" }, StringSplitOptions.None);
+            var banned = CalvaNo.Helpers.Settings.BannedPhrases.Split(new string[] { "^^" }, StringSplitOptions.RemoveEmptyEntries);
 
             for (Int32 i = 0, l = banned.Length; i < l; ++i)
             {

@@ -131,7 +131,8 @@ namespace CalvaNo.ViewModels
                 // is not seen here.
                 _commentsRepo.UpdateAsync(CurrentComment);
                 IsBusy = false;
-                Comments[index].ByAndComment = CurrentComment.ByAndComment;
+                // The display item does not notify, so the row is replaced to show the edited text.
+                Comments[index] = CurrentComment;
                 // Clearing CurrentComment ends the edit; the page is told through the
                 // "EditComment" message.
                 CurrentComment = null;
@@ -181,13 +182,14 @@ namespace CalvaNo.ViewModels
         var displayComment = new AnnouncementCommentDisplay
         {
             ID = commentID,
-            AnnouncementID = comment.ID,
+            AnnouncementID = comment.AnnouncementID,
             MG = comment.MG,
             By = comment.By,
             ByImgNm = comment.ByImgNm,
             DateCreated = comment.DateCreated,
             Comment = comment.Comment,
             CanEdit = true,
+            CanDelete = true,
             ByAndComment = comment.By + ": " + comment.Comment
         };
         // New comments go to the top of the list, so the newest is shown first.

@@ -115,7 +115,7 @@ namespace CalvaNo.ViewModels
             var disp = new PrayerCommentDisplay
             {
                 ID = id,
-                ParentID = comment.ID,
+                ParentID = comment.ParentID,
                 MG = comment.MG,
                 By = comment.By,
                 ByImgURL = comment.ByImgURL,
