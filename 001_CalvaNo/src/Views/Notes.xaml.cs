@@ -215,7 +215,7 @@ namespace CalvaNo.Views
 
             MessagingCenter.Subscribe<NotesViewModel>(this, "NotesPDFByteArrayDownloaded", async (sender) =>
             {
-                var pdfName = _vm.Sermon.DateGiven + "_" + _vm.Sermon.Church + "_" + _vm.Sermon.Title + ".pdf ";
+                var pdfName = string.Join("_", (_vm.Sermon.DateGiven + "_" + _vm.Sermon.Church + "_" + _vm.Sermon.Title + ".pdf").Split(Path.GetInvalidFileNameChars()));
                 var filePath = Path.Combine(FileSystem.CacheDirectory, pdfName);
                 File.WriteAllBytes(filePath, _vm.NotesPDFFile.FileContents);
 
