@@ -76,7 +76,7 @@ namespace CalvaNo.Services
                 Settings.TeamLeaderIDs = memberStats.TeamLeaderIDs;
                 Settings.EventLeaderIDs = memberStats.EventLeaderIDs;
 
-                OneSignal.Current.SendTag("SP", Settings.IsStaff ? "1" : "0");
+                OneSignal.Current.SendTag("SP", Settings.PrayerNotificationsYN && Settings.IsStaff ? "1" : "0");
             }
         }
 

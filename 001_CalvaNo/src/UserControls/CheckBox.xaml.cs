@@ -52,7 +52,8 @@ namespace CalvaNo.UserControls
             returnType: typeof(bool),
             declaringType: typeof(CheckBox),
             defaultValue: default(bool),
-            defaultBindingMode: BindingMode.TwoWay);
+            defaultBindingMode: BindingMode.TwoWay,
+            propertyChanged: OnValueChanged);
 
         #endregion BindableProperty
 
@@ -208,15 +209,22 @@ namespace CalvaNo.UserControls
                 if (Value != value)
                 {
                     SetValue(ValueProperty, value);
-                    // IsChecked and IsUnchecked are computed from Value, so these notifications
-                    // are what make the XAML swap the two icons.
-                    OnPropertyChanged(nameof(IsChecked));
-                    OnPropertyChanged(nameof(IsUnchecked));
                     OnPropertyChanged(nameof(Value));
                 }
             }
         }
 
         #endregion Properties
+
+        /// <summary>
+        /// IsChecked and IsUnchecked are computed from Value, so these notifications are what make
+        /// the XAML swap the two icons, whether Value is set from code or through a binding.
+        /// </summary>
+        static void OnValueChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var checkBox = (CheckBox)bindable;
+            checkBox.OnPropertyChanged(nameof(IsChecked));
+            checkBox.OnPropertyChanged(nameof(IsUnchecked));
+        }
     }
 }

@@ -41,7 +41,7 @@ namespace CalvaNo.UserControls
                             RefreshChildren(vm);
                             continue;
                         case 6:
-                            mainStackLayout.Children.Add(GetEntry(new QParams { PropNm = "Birthday", IsSingleLine = true }));
+                            mainStackLayout.Children.Add(GetEntry(new QParams { PropNm = "BirthDay", LabelText = "Birthday", IsSingleLine = true }));
                             continue;
                         case 7:
                             mainStackLayout.Children.Add(GetEntry(new QParams { PropNm = "Occupation", IsSingleLine = true }));

@@ -16,6 +16,7 @@ namespace CalvaNo.Views
             InitializeComponent();
 
             BindingContext = new MyAccountViewModel();
+            IsMarried_Checked();
 
             On<iOS>().SetUseSafeArea(true);
             // The custom cancel/save toolbar replaces the navigation bar.
@@ -40,9 +41,9 @@ namespace CalvaNo.Views
         
         public void IsMarried_Checked()
         {
-            // Both spouse controls start hidden in the XAML and are flipped together from the
-            // label's state, so they always show or hide as a pair.
-            lblSpouseEmail.IsVisible = frmSpouseEmail.IsVisible = !lblSpouseEmail.IsVisible;
+            // Both spouse controls start hidden in the XAML and follow the member's married state
+            // together, so they always show or hide as a pair.
+            lblSpouseEmail.IsVisible = frmSpouseEmail.IsVisible = ((MyAccountViewModel)BindingContext).Member.IsMarried;
         }
     }
 }
