@@ -322,7 +322,7 @@ namespace CalvaNo.Tests
             Assert.Contains("Email is not valid", Screen.Read(App));
             page.FindByName<Entry>("emailEntry").Text = "bakers@example.com";
 
-            PhoneSettings.PickImagePath = Picture();
+            PhoneSettings.PickImagePath = TestPhone.Picture(400, 300);
             TestPhone.Tap(page, "Add Image");
             await Until(() => page.FindByName<Image>("announcementImg").IsVisible);
             var first = ((UriImageSource)page.FindByName<Image>("announcementImg").Source).Uri.ToString();
@@ -348,8 +348,8 @@ namespace CalvaNo.Tests
             FillAnnouncement(page, "Easter Brunch");
             TestPhone.Tap(page, "Schedule");
             var dialog = page.FindByName<ContentView>("scheduleDlgHost");
-            Descendants(dialog).OfType<DatePicker>().Single().Date = new DateTime(2031, 4, 13);
-            Descendants(dialog).OfType<TimePicker>().Single().Time = new TimeSpan(10, 30, 0);
+            TestPhone.Descendants(dialog).OfType<DatePicker>().Single().Date = new DateTime(2031, 4, 13);
+            TestPhone.Descendants(dialog).OfType<TimePicker>().Single().Time = new TimeSpan(10, 30, 0);
             page.FindByName<Button>("confirmScheduleButton").SendClicked();
             await Until(() => Top == admin);
             Assert.Equal((1, new DateTime(2031, 4, 13, 10, 30, 0)), Saved("Easter Brunch", a => (a.PublishCode, a.DatePublished)));
@@ -389,14 +389,10 @@ namespace CalvaNo.Tests
             }
         }
 
-        /// <summary>Mary (or another member) signed in, on the Church tab once its church has loaded. The app is started a
-        /// third time after the first two loads settle: two apps loading the church into one database at once duplicate its tiles.</summary>
+        /// <summary>Mary (or another member) signed in, on the Church tab once its church has loaded.</summary>
         async Task<ChurchMenu> SignedIn(string email = "mary@example.com", string password = "Grace123!")
         {
             await StartSignedIn(email, password);
-            await Loaded();
-            await Task.Delay(500);
-            Start(StandIn.DataFolder);
             return await Loaded();
         }
 
@@ -444,10 +440,7 @@ namespace CalvaNo.Tests
 
         /// <summary>The entry or editor of a connection-card text question.</summary>
         static InputView Answer(Page card, string id) => card.FindByName<StackLayout>("mainStackLayout").Children
-            .SelectMany(Descendants).OfType<InputView>().Single(v => (v.BindingContext as Models.ConnectItem)?.ID == id);
-
-        static IEnumerable<Element> Descendants(Element e) =>
-            new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Descendants));
+            .SelectMany(c => TestPhone.Descendants(c).Prepend(c)).OfType<InputView>().Single(v => (v.BindingContext as Models.ConnectItem)?.ID == id);
 
         static void Shows(List<string> screen, params string[] texts)
         {
@@ -508,16 +501,6 @@ namespace CalvaNo.Tests
             ((IMenuItemController)cell.ContextActions.Single(m => m.Text == action)).Activate();
         }
 
-        /// <summary>A real 400×300 PNG for the photo picker.</summary>
-        static string Picture()
-        {
-            var path = System.IO.Path.Combine(StandIn.DataFolder, "pick.png");
-            using var bitmap = new SkiaSharp.SKBitmap(400, 300);
-            bitmap.Erase(new SkiaSharp.SKColor(40, 120, 200));
-            using var data = SkiaSharp.SKImage.FromBitmap(bitmap).Encode(SkiaSharp.SKEncodedImageFormat.Png, 100);
-            System.IO.File.WriteAllBytes(path, data.ToArray());
-            return path;
-        }
 
         List<Models.Feature> Tiles(ChurchMenu menu) =>
             ((IEnumerable<Models.Feature>)menu.FindByName<ListView>("ChurchMenuListView").ItemsSource ?? new Models.Feature[0]).ToList();

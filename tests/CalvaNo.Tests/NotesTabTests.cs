@@ -112,7 +112,7 @@ namespace CalvaNo.Tests
 
             TestPhone.Tap(menu, "\uf002");
             await Until(() => Top is SearchSermons);
-            var entry = Descendants<Entry>(Top).Single();
+            var entry = TestPhone.Descendants(Top).OfType<Entry>().Single();
 
             entry.Text = "Giving";
             Assert.Equal(new[] { "Living Generously" }, Titles(Top));
@@ -200,9 +200,6 @@ namespace CalvaNo.Tests
         }
 
         static string[] Titles(Page page) => page.FindByName<ListView>("SermonsMenuListView").ItemsSource.Cast<SQLiteSermon>().Select(s => s.Title).ToArray();
-
-        static IEnumerable<T> Descendants<T>(Element e) =>
-            ((IElementController)e).LogicalChildren.SelectMany(c => (c is T t ? new[] { t } : new T[0]).Concat(Descendants<T>(c)));
 
         Task<List<T>> Local<T>() where T : new() => App.LocalAsyncDB.Table<T>().ToListAsync();
 

@@ -39,7 +39,7 @@ namespace CalvaNo.Tests
             Assert.True(Store.Blobs.ContainsKey("profilepictures/mary-miller.jpg"));
 
             // upload: resized to 300x300, old blob deleted, new one stored, the server told, shown from the blob URL
-            PhoneSettings.PickImagePath = Picture(640, 480);
+            PhoneSettings.PickImagePath = TestPhone.Picture(640, 480);
             TapPicture(menu);
             await Until(() => !ShownPicture(menu).EndsWith("/mary-miller.jpg"));
             var name = Store.MemberByMG("mg-mary").ImgName;
@@ -89,13 +89,13 @@ namespace CalvaNo.Tests
             var screen = Screen.Texts(page);
             foreach (var text in new[] { "Mary", "Miller", "mary@example.com", "217-555-0101", "tom@example.com" })
                 Assert.Contains(text, screen);
-            var married = Descendants(page).OfType<UserControls.CheckBox>().First();
-            Assert.Equal(new[] { false, true }, Descendants(married).OfType<FontAwesomeIcon>().Select(i => i.IsVisible)); // ticked
+            var married = TestPhone.Descendants(page).OfType<UserControls.CheckBox>().First();
+            Assert.Equal(new[] { false, true }, TestPhone.Descendants(married).OfType<FontAwesomeIcon>().Select(i => i.IsVisible)); // ticked
 
             // unticking the married box hides the spouse field, and the member is no longer married
             TestPhone.Tap(page, "Married");
             Assert.False(vm.Member.IsMarried);
-            Assert.Equal(new[] { true, false }, Descendants(married).OfType<FontAwesomeIcon>().Select(i => i.IsVisible));
+            Assert.Equal(new[] { true, false }, TestPhone.Descendants(married).OfType<FontAwesomeIcon>().Select(i => i.IsVisible));
             Assert.DoesNotContain("tom@example.com", Screen.Texts(page));
             TestPhone.Tap(page, "Married");
             Assert.True(vm.Member.IsMarried);
@@ -172,7 +172,7 @@ namespace CalvaNo.Tests
             Com.OneSignal.OneSignal.Current.Tags.Clear();
             var page = await Open<NotificationSettings>(menu, "Notification Preferences");
             var vm = (NotificationSettingsViewModel)page.BindingContext;
-            var switches = Descendants(page).OfType<Switch>().ToList();
+            var switches = TestPhone.Descendants(page).OfType<Switch>().ToList();
             Assert.Equal(3, switches.Count);
             switches[0].IsToggled = true;
             switches[1].IsToggled = false;
@@ -185,7 +185,7 @@ namespace CalvaNo.Tests
 
             // the page opens again with the kept choices
             page = await Open<NotificationSettings>(menu, "Notification Preferences");
-            Assert.Equal(new[] { true, false, true }, Descendants(page).OfType<Switch>().Select(s => s.IsToggled));
+            Assert.Equal(new[] { true, false, true }, TestPhone.Descendants(page).OfType<Switch>().Select(s => s.IsToggled));
         }
 
         [Fact]
@@ -195,7 +195,7 @@ namespace CalvaNo.Tests
             foreach (var prayers in new[] { true, false })
             {
                 var page = await Open<NotificationSettings>(menu, "Notification Preferences");
-                Descendants(page).OfType<Switch>().Last().IsToggled = prayers;
+                TestPhone.Descendants(page).OfType<Switch>().Last().IsToggled = prayers;
                 var vm = (NotificationSettingsViewModel)page.BindingContext;
                 vm.SaveCommand.Execute(vm.NotificationSettings);
                 await Until(() => Top is ProfileMenu);
@@ -231,7 +231,7 @@ namespace CalvaNo.Tests
             var menu = await OpenProfileTab();
             var page = await Open<ChurchSelectCriteria>(menu, "Church");
             page.FindByName<Entry>("churchCode").Text = "RCC";
-            Descendants(page).OfType<Button>().Last(b => b.Text == "Submit").SendClicked();
+            TestPhone.Descendants(page).OfType<Button>().Last(b => b.Text == "Submit").SendClicked();
             await Until(() => Top is ChurchMenu c && c.BindingContext is ChurchMenuViewModel { IsBusy: false } cm
                 && cm.Church?.Name == "Riverside Community Church");
             Assert.Equal("cg-river", Store.MemberByMG("mg-mary").CG);
@@ -263,12 +263,9 @@ namespace CalvaNo.Tests
         /// <summary>The entry of the profile question with this label (the last one: children rows come first).</summary>
         static Entry Field(Page page, string label)
         {
-            var row = Descendants(page).OfType<Label>().Last(l => l.Text == label).Parent;
-            return Descendants(row).OfType<Entry>().First();
+            var row = TestPhone.Descendants(page).OfType<Label>().Last(l => l.Text == label).Parent;
+            return TestPhone.Descendants(row).OfType<Entry>().First();
         }
-
-        static System.Collections.Generic.IEnumerable<Element> Descendants(Element e) =>
-            ((IElementController)e).LogicalChildren.SelectMany(c => Descendants(c).Prepend(c));
 
         static string ShownPicture(ProfileMenu menu) =>
             ((UriImageSource)menu.FindByName<CircleImage>("ImgCircle").Source).Uri.ToString();
@@ -279,14 +276,5 @@ namespace CalvaNo.Tests
             img.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(img);
         }
 
-        static string Picture(int width, int height)
-        {
-            var path = Path.Combine(StandIn.DataFolder, "picked.png");
-            using var bitmap = new SKBitmap(width, height);
-            bitmap.Erase(SKColors.SteelBlue);
-            using var data = SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Png, 100);
-            File.WriteAllBytes(path, data.ToArray());
-            return path;
-        }
     }
 }

@@ -136,6 +136,21 @@ namespace CalvaNo.Tests
         /// <summary>Types into the entry or editor with this placeholder.</summary>
         public static void Enter(Element root, string placeholder, string text) => ((InputView)Find(root, placeholder)).Text = text;
 
+        /// <summary>Every element under this one (logical children, depth first).</summary>
+        public static System.Collections.Generic.IEnumerable<Element> Descendants(Element e) =>
+            ((IElementController)e).LogicalChildren.SelectMany(c => Descendants(c).Prepend(c));
+
+        /// <summary>A real picture file for the photo picker.</summary>
+        public static string Picture(int width, int height)
+        {
+            var path = Path.Combine(StandIn.DataFolder, "picked.png");
+            using var bitmap = new SkiaSharp.SKBitmap(width, height);
+            bitmap.Erase(SkiaSharp.SKColors.SteelBlue);
+            using var data = SkiaSharp.SKImage.FromBitmap(bitmap).Encode(SkiaSharp.SKEncodedImageFormat.Png, 100);
+            File.WriteAllBytes(path, data.ToArray());
+            return path;
+        }
+
         static System.Collections.Generic.IEnumerable<Element> Visible(Element e)
         {
             if (e is VisualElement v && !v.IsVisible)
