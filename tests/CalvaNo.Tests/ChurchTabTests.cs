@@ -251,10 +251,11 @@ namespace CalvaNo.Tests
             Shows(Screen.Read(App), "Smile, hand out bulletins and help visitors find their way.", "Adam Adams");
 
             TestPhone.Tap(details, "Join Team");
-            await Until(() => Said("Are you sure you want to join the Greeters team?") && Members("302").Contains("mg-mary"));
+            await Until(() => Said("Are you sure you want to join the Greeters team?") && Members("302").Contains("mg-mary")
+                && Screen.Texts(details).Contains("Leave Team"));
             TestPhone.Tap(details, "Leave Team");
-            await Until(() => Said("Are you sure you want to leave the Greeters team?") && !Members("302").Contains("mg-mary"));
-            TestPhone.Find(details, "Join Team");
+            await Until(() => Said("Are you sure you want to leave the Greeters team?") && !Members("302").Contains("mg-mary")
+                && Screen.Texts(details).Contains("Join Team"));
 
             StandIn.DeviceCalls.Clear();
             TestPhone.Tap(details, "Contact Leader");
