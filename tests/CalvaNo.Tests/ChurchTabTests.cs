@@ -209,18 +209,19 @@ namespace CalvaNo.Tests
             Assert.Equal("4", attendees.Text);
             details.FindByName<Entry>("volunteersEntry").Text = "2";
             TestPhone.Tap(details, "Save");
-            await Until(() => Said("We have saved your registration information!") && Registration(501) is { Attendees: 4, Volunteers: 2 });
+            // The page has no main thread here: let the save finish (its dialog closed) before the next tap.
+            await Until(() => Said("We have saved your registration information!") && Registration(501) is { Attendees: 4, Volunteers: 2 } && !dvm.ShowAttendingDlg);
 
             HeadlessPlatform.AnswerActionSheet = a => "No Longer Attending";
             TestPhone.Tap(details, "Attending");
-            await Until(() => Said("We have updated your registration!") && Registration(501) == null);
+            await Until(() => Said("We have updated your registration!") && Registration(501) == null && dvm.EventDetails.ScheduledEventParticipantID == 0);
             Assert.Equal("Attend", details.FindByName<Button>("attendButton").Text);
 
             TestPhone.Tap(details, "Attend");
             await Until(() => dvm.ShowAttendingDlg);
             attendees.Text = "1";
             TestPhone.Tap(details, "Save");
-            await Until(() => Registration(501) is { Attendees: 1, Volunteers: 0 });
+            await Until(() => Registration(501) is { Attendees: 1, Volunteers: 0 } && !dvm.ShowAttendingDlg);
             Assert.Equal("Attending", details.FindByName<Button>("attendButton").Text);
             await details.Navigation.PopAsync();
             details = await OpenEvent(events, 501);
@@ -459,7 +460,7 @@ namespace CalvaNo.Tests
             var vm = (ViewModels.EventsMenuViewModel)events.BindingContext;
             await Until(() => Top == events && vm.EventsMenu?.MenuItems?.Count > 0 && !vm.IsBusy);
             events.FindByName<ListView>("EventsMenuListView").SelectedItem = vm.EventsMenu.MenuItems.Single(e => e.ID == id);
-            await Until(() => Top is EventDetails d && ((ViewModels.EventDetailsViewModel)d.BindingContext).EventDetails != null);
+            await Until(() => Top is EventDetails { BindingContext: ViewModels.EventDetailsViewModel { IsBusy: false, EventDetails: not null } });
             return (EventDetails)Top;
         }
 

@@ -204,7 +204,7 @@ namespace CalvaNo.Tests
 
             // The Church tab's load on the next start keeps the member's choice.
             Start(StandIn.DataFolder);
-            await Until(() => Top is ChurchMenu c && c.BindingContext is ChurchMenuViewModel { IsBusy: false });
+            await Until(() => TabsLoaded);
             Assert.Equal("0", Com.OneSignal.OneSignal.Current.Tags["SP"]);
         }
 
@@ -245,7 +245,7 @@ namespace CalvaNo.Tests
         {
             await StartSignedIn(email, password);
             // the Church tab loads first; let it finish before the test (and its server) can end
-            await Until(() => Top is ChurchMenu c && c.BindingContext is ChurchMenuViewModel { IsBusy: false, Church: not null });
+            await Until(() => TabsLoaded);
             var tabs = (TabbedPage)App.MainPage;
             tabs.CurrentPage = tabs.Children[2];
             await Until(() => Top is ProfileMenu p && ((ProfileMenuViewModel)p.BindingContext).ProfileMenu != null);

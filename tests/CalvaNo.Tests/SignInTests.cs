@@ -22,7 +22,7 @@ namespace CalvaNo.Tests
             await SignInPage("mary@example.com");
             TestPhone.Enter(Top, "Password", "Grace123!");
             TestPhone.Tap(Top, "Sign In");
-            await Until(() => Top is ChurchMenu { BindingContext: BaseViewModel { IsBusy: false } });
+            await Until(() => TabsLoaded);
 
             Assert.IsType<MainPage>(Top.Parent.Parent);
             Assert.Equal(("mg-mary", "cg-grace", "Mary", "Grace Hill Fellowship"), (Settings.MG, Settings.ActiveCG, Settings.FirstName, Settings.CName));
@@ -121,7 +121,7 @@ namespace CalvaNo.Tests
             Start();
             PhoneSettings.SignInAs = new OAuthUser { FirstName = "Mary", LastName = "Miller", Email = "mary@example.com" };
             TestPhone.Tap(Top, "Continue with Facebook");
-            await Until(() => Top is ChurchMenu { BindingContext: BaseViewModel { IsBusy: false } });
+            await Until(() => TabsLoaded);
 
             Assert.Equal(("mg-mary", "cg-grace"), (Settings.MG, Settings.ActiveCG));
             Assert.Equal(10, await App.LocalAsyncDB.Table<Feature>().CountAsync());
@@ -166,7 +166,7 @@ namespace CalvaNo.Tests
             Assert.Equal("Invalid church code", vm.ErrMsg);
 
             Submit("churchCode", "ghf");
-            await Until(() => Top is ChurchMenu { BindingContext: BaseViewModel { IsBusy: false } });
+            await Until(() => TabsLoaded);
 
             Assert.Equal("cg-grace", Store.MemberByEmail("new@example.com").CG);
             Assert.Contains(Store.MailList, e => e.Email == "new@example.com" && e.CG == "cg-grace" && e.ChurchName == "Grace Hill Fellowship");
@@ -187,7 +187,7 @@ namespace CalvaNo.Tests
 
             var list = menu.FindByName<ListView>("ChurchSelectMenuListView");
             list.SelectedItem = ((ChurchSelectMenuViewModel)menu.BindingContext).Churches.Single();
-            await Until(() => Top is ChurchMenu { BindingContext: BaseViewModel { IsBusy: false } });
+            await Until(() => TabsLoaded);
 
             Assert.Equal("cg-river", Store.MemberByEmail("new@example.com").CG);
             Assert.Contains(Store.MailList, e => e.Email == "new@example.com" && e.CG == "cg-river");
@@ -218,7 +218,7 @@ namespace CalvaNo.Tests
         public async Task MemberUpdateKeepsTheProfilePicture()
         {
             await StartSignedIn();
-            await Until(() => Top is ChurchMenu { BindingContext: BaseViewModel { IsBusy: false } });
+            await Until(() => TabsLoaded);
             Assert.Equal("mary-miller.jpg", Settings.ImgName);
 
             var repo = new MemberRepository();

@@ -56,11 +56,14 @@ namespace CalvaNo.Tests
             await Until(() => Top is Views.EmailSignIn);
             TestPhone.Enter(Top, "Password", password);
             TestPhone.Tap(Top, "Sign In");
-            await Until(() => Top is Views.ChurchMenu page && !((ViewModels.BaseViewModel)page.BindingContext).IsBusy);
+            await Until(() => TabsLoaded);
             Start(StandIn.DataFolder);
-            await Until(() => Top is Views.ChurchMenu page && !((ViewModels.BaseViewModel)page.BindingContext).IsBusy);
+            await Until(() => TabsLoaded);
             return App;
         }
+
+        /// <summary>The Church tab shows, with its church loaded (the tab's loading is done, not only not yet begun).</summary>
+        protected bool TabsLoaded => Top is Views.ChurchMenu { BindingContext: ViewModels.ChurchMenuViewModel { IsBusy: false, Church.Name: not null } };
 
         /// <summary>Waits until the app has done what the test waits for; on time-out, says what the screen shows.</summary>
         protected async Task Until(Func<bool> done, double seconds = 20)
