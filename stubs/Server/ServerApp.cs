@@ -361,11 +361,8 @@ public static class ServerApp
                 if (s.MemberByEmail(b.Email) != null) return Fail(409, "An account already uses that e-mail address.");
                 m.Email = b.Email.Trim();
             }
-            if (!string.IsNullOrEmpty(b.NewPW))
-            {
-                if (!string.IsNullOrEmpty(b.ConfirmPW) && b.ConfirmPW != b.NewPW) return Fail(400, "The new passwords do not match.");
-                m.PW = b.NewPW;
-            }
+            // A new password takes only with the member's current one and a matching confirmation.
+            if (!string.IsNullOrEmpty(b.NewPW) && b.PW == m.PW && b.ConfirmPW == b.NewPW) m.PW = b.NewPW;
             (m.FirstName, m.LastName, m.Phone, m.IsMarried, m.SpouseEmail, m.AuthMethod) = (b.FirstName, b.LastName, b.Phone, b.IsMarried, b.SpouseEmail, b.AuthMethod);
             m.AgreedToTermsAndPrivacy |= b.AgreedToTermsAndPrivacy;
             if (!string.IsNullOrEmpty(b.CG)) m.CG = b.CG;

@@ -265,6 +265,7 @@ public class Connect
     [JsonProperty("cData")] public List<ConnectItem> ConnectItems = [];
     [JsonProperty("address")] public Address Address = new();
     [JsonProperty("children")] public List<Child> Children = [];
+    [JsonProperty("phone")] public string Phone;
     [JsonProperty("bDay")] public string BirthDay;
     [JsonProperty("job")] public string Occupation;
 }
@@ -285,6 +286,7 @@ public class ConnectMember
     [JsonProperty("cData")] public List<ConnectItemData> ConnectItemData = [];
     [JsonProperty("address")] public Address Address = new();
     [JsonProperty("children")] public List<Child> Children = [];
+    [JsonProperty("phone")] public string Phone;
     [JsonProperty("bDay")] public string BirthDay;
     [JsonProperty("job")] public string Occupation;
 }

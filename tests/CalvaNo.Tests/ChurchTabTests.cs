@@ -204,6 +204,11 @@ namespace CalvaNo.Tests
             await Until(() => dvm.ShowAttendingDlg);
             var attendees = details.FindByName<Entry>("attendeesEntry");
             Assert.Equal("3", attendees.Text);
+            attendees.Text = "8";
+            TestPhone.Tap(details, "Cancel");
+            Assert.Equal("3", attendees.Text);
+            TestPhone.Tap(details, "Attending");
+            await Until(() => dvm.ShowAttendingDlg);
             attendees.Text = "4";
             attendees.Text = "4x";
             Assert.Equal("4", attendees.Text);
@@ -219,6 +224,7 @@ namespace CalvaNo.Tests
 
             TestPhone.Tap(details, "Attend");
             await Until(() => dvm.ShowAttendingDlg);
+            Assert.Equal(("", ""), (attendees.Text, details.FindByName<Entry>("volunteersEntry").Text));
             attendees.Text = "1";
             TestPhone.Tap(details, "Save");
             await Until(() => Registration(501) is { Attendees: 1, Volunteers: 0 } && !dvm.ShowAttendingDlg);

@@ -160,9 +160,19 @@ namespace CalvaNo.Tests
             await Until(() => Bars()[0] && !Bars()[1]);
             Assert.Contains(HeadlessPlatform.Dialogs, d => d.StartsWith("Attention: Remove selected highlight?"));
 
+            // left offline: the sermon stays modified; the next online load of the tab pushes it
+            Plugin.Connectivity.CrossConnectivity.Current.IsConnected = false;
             TestPhone.Tap(notes, "\uf060");
-            await Until(() => Top is SermonsMenu && Local<SQLiteSermon>().Result.Single(s => s.ID == 101).IsModified == 0 && Titles(menu)[0] == "Rooted in Hope");
-            lock (Store) Assert.Equal("author", Store.SermonNotes.Single(d => d.SermonID == 101).NoteFragments.Single(f => f.NoteOrder == 3 && f.FragmentIdx == 2).Text);
+            await Until(() => Top is SermonsMenu && !((SermonsMenuViewModel)menu.BindingContext).IsBusy);
+            Assert.Equal(1, (await Local<SQLiteSermon>()).Single(s => s.ID == 101).IsModified);
+            Plugin.Connectivity.CrossConnectivity.Current.IsConnected = true;
+            ((TabbedPage)App.MainPage).CurrentPage = ((TabbedPage)App.MainPage).Children[0];
+            await OpenNotesTab();
+            await Until(() => Local<SQLiteSermon>().Result.Single(s => s.ID == 101).IsModified == 0 && Titles(menu)[0] == "Rooted in Hope");
+            Server.SermonNotesDoc doc;
+            lock (Store) doc = Store.SermonNotes.Single(d => d.SermonID == 101);
+            Assert.Equal("author", doc.NoteFragments.Single(f => f.NoteOrder == 3 && f.FragmentIdx == 2).Text);
+            Assert.Equal(doc.UnixTimeStamp, (await Local<SQLiteSermon>()).Single(s => s.ID == 101).UnixTimeStamp);
         }
 
         [Fact]

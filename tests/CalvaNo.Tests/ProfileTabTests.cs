@@ -55,10 +55,17 @@ namespace CalvaNo.Tests
             await Until(() => ShownPicture(menu).EndsWith("/" + Settings.StorageDefaultProfPic));
             Assert.False(Store.Blobs.ContainsKey("profilepictures/" + name));
             Assert.Equal(Settings.StorageDefaultProfPic, Store.MemberByMG("mg-mary").ImgName);
+
+            // the placeholder itself is never deleted
+            TapPicture(menu);
+            await Until(() => HeadlessPlatform.Dialogs.Count(d => d.StartsWith("Attention...")) == 2);
+            await Task.Delay(300);
+            Assert.EndsWith("/" + Settings.StorageDefaultProfPic, ShownPicture(menu));
+            Assert.True(Store.Blobs.ContainsKey("profilepictures/" + Settings.StorageDefaultProfPic));
         }
 
         [Fact]
-        public async Task ClearingAsksFirstAndNeverDeletesThePlaceholder()
+        public async Task ClearingAsksFirst()
         {
             var menu = await OpenProfileTab();
             HeadlessPlatform.AnswerActionSheet = a => "Clear";
@@ -68,16 +75,6 @@ namespace CalvaNo.Tests
             await Task.Delay(300);
             Assert.EndsWith("/mary-miller.jpg", ShownPicture(menu));
             Assert.True(Store.Blobs.ContainsKey("profilepictures/mary-miller.jpg"));
-
-            HeadlessPlatform.AnswerAlert = a => true;
-            TapPicture(menu);
-            await Until(() => ShownPicture(menu).EndsWith("/" + Settings.StorageDefaultProfPic));
-            TapPicture(menu);
-            await Until(() => HeadlessPlatform.Dialogs.Count(d => d.StartsWith("Attention...")) == 3);
-            await Task.Delay(300);
-            Assert.EndsWith("/" + Settings.StorageDefaultProfPic, ShownPicture(menu));
-            Assert.True(Store.Blobs.ContainsKey("profilepictures/" + Settings.StorageDefaultProfPic));
-            Assert.False(Store.Blobs.ContainsKey("profilepictures/mary-miller.jpg"));
         }
 
         [Fact]
@@ -103,13 +100,25 @@ namespace CalvaNo.Tests
 
             vm.Member.FirstName = "Maria";
             vm.Member.Phone = "217-555-0199";
+            ChangePassword(page, "wrong", "Hope456!");
             vm.SaveCommand.Execute(vm.Member);
             await Until(() => Top is ProfileMenu && Store.MemberByMG("mg-mary").FirstName == "Maria");
             var m = Store.MemberByMG("mg-mary");
+            Assert.Equal("Grace123!", m.PW);
             Assert.Equal(("Maria", "217-555-0199", true, "tom@example.com"), (m.FirstName, m.Phone, m.IsMarried, m.SpouseEmail));
             Assert.Equal(("Maria", "217-555-0199"), (Settings.FirstName, Settings.Phone));
             Assert.Equal("mary-miller.jpg", m.ImgName);
             Assert.EndsWith("/mary-miller.jpg", Settings.ImgURL);
+
+            // with the current password the new one takes: a sign-in on a new data folder needs it
+            page = await Open<MyAccount>(menu, "My Account");
+            ChangePassword(page, "Grace123!", "Hope456!");
+            ((MyAccountViewModel)page.BindingContext).SaveCommand.Execute(((MyAccountViewModel)page.BindingContext).Member);
+            await Until(() => Top is ProfileMenu && !Settings.IsMemberModified);
+            await SignIn("mary@example.com", "Grace123!");
+            await Until(() => Top.BindingContext is EmailLoginViewModel { IsBusy: false, ErrMsg: "The e-mail address or password is incorrect." });
+            await SignIn("mary@example.com", "Hope456!");
+            await Until(() => TabsLoaded);
         }
 
         [Fact]
@@ -131,20 +140,23 @@ namespace CalvaNo.Tests
             var delete = rows[1].Children.OfType<StackLayout>().Last();
             TestPhone.Tap(delete, "Delete Child");
             Assert.Equal(new[] { "Sam" }, vm.Connect.Children.Select(c => c.FirstName));
+            Field(page, "Phone").Text = "217-555-0142";
             Field(page, "Occupation").Text = "Doctor";
             Field(page, "Birthday").Text = "4/1/1986";
             Field(page, "Favorite Bible verse").Text = "John 3:16";
             vm.SaveCommand.Execute(vm.Connect);
             await Until(() => Top is ProfileMenu && Store.Profiles["mg-mary"].Occupation == "Doctor");
             var saved = Store.Profiles["mg-mary"];
-            Assert.Equal(("4/1/1986", "22 Elm St", "Sam"), (saved.BirthDay, saved.Address.Adr1, saved.Children.Single().FirstName));
+            Assert.Equal(("217-555-0142", "4/1/1986", "22 Elm St", "Sam"), (saved.Phone, saved.BirthDay, saved.Address.Adr1, saved.Children.Single().FirstName));
             Assert.Contains(saved.ConnectItemData, d => d.ID == "108" && d.Value == "John 3:16");
 
-            // a reload shows what was saved
-            page = await Open<Profile>(menu, "Profile Information");
+            // the next start shows what was saved
+            Start(StandIn.DataFolder);
+            await Until(() => TabsLoaded);
+            page = await Open<Profile>(await ProfileTab(), "Profile Information");
             await Until(() => ((ProfileViewModel)page.BindingContext).Connect != null && !((ProfileViewModel)page.BindingContext).IsBusy);
             screen = Screen.Texts(page);
-            foreach (var text in new[] { "Doctor", "4/1/1986", "Sam", "John 3:16" })
+            foreach (var text in new[] { "217-555-0142", "Doctor", "4/1/1986", "Sam", "John 3:16" })
                 Assert.Contains(text, screen);
             Assert.DoesNotContain("Lily", screen);
         }
@@ -192,15 +204,13 @@ namespace CalvaNo.Tests
         public async Task StaffGetStaffPrayersOnlyWithPrayerNotificationsOn()
         {
             var menu = await OpenProfileTab("adam@example.com", "Admin123!");
-            foreach (var prayers in new[] { true, false })
-            {
-                var page = await Open<NotificationSettings>(menu, "Notification Preferences");
-                TestPhone.Descendants(page).OfType<Switch>().Last().IsToggled = prayers;
-                var vm = (NotificationSettingsViewModel)page.BindingContext;
-                vm.SaveCommand.Execute(vm.NotificationSettings);
-                await Until(() => Top is ProfileMenu);
-                Assert.Equal(prayers ? "1" : "0", Com.OneSignal.OneSignal.Current.Tags["SP"]);
-            }
+            Assert.Equal("1", Com.OneSignal.OneSignal.Current.Tags["SP"]);
+            var page = await Open<NotificationSettings>(menu, "Notification Preferences");
+            TestPhone.Descendants(page).OfType<Switch>().Last().IsToggled = false;
+            var vm = (NotificationSettingsViewModel)page.BindingContext;
+            vm.SaveCommand.Execute(vm.NotificationSettings);
+            await Until(() => Top is ProfileMenu);
+            Assert.Equal("0", Com.OneSignal.OneSignal.Current.Tags["SP"]);
 
             // The Church tab's load on the next start keeps the member's choice.
             Start(StandIn.DataFolder);
@@ -244,8 +254,11 @@ namespace CalvaNo.Tests
         async Task<ProfileMenu> OpenProfileTab(string email = "mary@example.com", string password = "Grace123!")
         {
             await StartSignedIn(email, password);
-            // the Church tab loads first; let it finish before the test (and its server) can end
-            await Until(() => TabsLoaded);
+            return await ProfileTab();
+        }
+
+        async Task<ProfileMenu> ProfileTab()
+        {
             var tabs = (TabbedPage)App.MainPage;
             tabs.CurrentPage = tabs.Children[2];
             await Until(() => Top is ProfileMenu p && ((ProfileMenuViewModel)p.BindingContext).ProfileMenu != null);
@@ -265,6 +278,12 @@ namespace CalvaNo.Tests
         {
             var row = TestPhone.Descendants(page).OfType<Label>().Last(l => l.Text == label).Parent;
             return TestPhone.Descendants(row).OfType<Entry>().First();
+        }
+
+        static void ChangePassword(Page page, string current, string password)
+        {
+            var entries = TestPhone.Descendants(page).OfType<Entry>().Where(e => e.IsPassword).ToList();
+            (entries[0].Text, entries[1].Text, entries[2].Text) = (current, password, password);
         }
 
         static string ShownPicture(ProfileMenu menu) =>

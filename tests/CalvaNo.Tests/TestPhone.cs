@@ -48,6 +48,16 @@ namespace CalvaNo.Tests
         /// <summary>Signs in with e-mail and password through Setup, then starts the app again on the same data folder.</summary>
         protected async Task<App> StartSignedIn(string email = "mary@example.com", string password = "Grace123!")
         {
+            await SignIn(email, password);
+            await Until(() => TabsLoaded);
+            Start(StandIn.DataFolder);
+            await Until(() => TabsLoaded);
+            return App;
+        }
+
+        /// <summary>Starts the app on a new data folder and taps Sign In with this e-mail and password.</summary>
+        protected async Task SignIn(string email, string password)
+        {
             Start();
             TestPhone.Tap(Top, "Continue with Email");
             await Until(() => Top is Views.EmailDlg);
@@ -56,10 +66,6 @@ namespace CalvaNo.Tests
             await Until(() => Top is Views.EmailSignIn);
             TestPhone.Enter(Top, "Password", password);
             TestPhone.Tap(Top, "Sign In");
-            await Until(() => TabsLoaded);
-            Start(StandIn.DataFolder);
-            await Until(() => TabsLoaded);
-            return App;
         }
 
         /// <summary>The Church tab shows, with its church loaded (the tab's loading is done, not only not yet begun).</summary>

@@ -20,6 +20,9 @@ namespace CalvaNo.Models
         [JsonProperty(PropertyName = "children")]
         public List<Child> Children  { get; set; }
 
+        [JsonProperty(PropertyName = "phone")]
+        public string Phone { get; set; }
+
         [JsonProperty(PropertyName = "bDay")]
         public string BirthDay { get; set; }
 

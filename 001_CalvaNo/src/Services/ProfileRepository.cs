@@ -84,6 +84,7 @@ namespace CalvaNo.Services
                 // them.
                 if(member.Children.Count > 0) //only append children that already exist
                     profile.Children.AddRange(member.Children);
+                profile.Phone = member.Phone;
                 profile.BirthDay = member.BirthDay;
                 profile.Occupation = member.Occupation;
 
@@ -128,6 +129,7 @@ namespace CalvaNo.Services
                 MG = Settings.MG,
                 Address = data.Address,
                 Children = data.Children,
+                Phone = data.Phone,
                 BirthDay = data.BirthDay,
                 Occupation = data.Occupation,
                 ConnectItemData = data.ConnectItems.Where(x => x.CtrlType > 0 &&

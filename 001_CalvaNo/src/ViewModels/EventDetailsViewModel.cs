@@ -32,6 +32,8 @@ namespace CalvaNo.ViewModels
                 // discarding edits made since.
                 EventDetails.AttendeesCnt = OrigAttendeesCnt;
                 EventDetails.VolunteersCnt = OrigVolunteersCnt;
+                // The counts are plain properties: the entries follow only when EventDetails is raised.
+                OnPropertyChanged(nameof(EventDetails));
                 ShowAttendingDlg = !ShowAttendingDlg;
             });
 
@@ -95,6 +97,7 @@ namespace CalvaNo.ViewModels
         {
             EventDetails.AttendeesCnt = "1";
             EventDetails.VolunteersCnt = "";
+            OnPropertyChanged(nameof(EventDetails));
             SaveAttending.Execute(null);
         }
 
@@ -116,6 +119,7 @@ namespace CalvaNo.ViewModels
         {
             EventDetails.AttendeesCnt = "";
             EventDetails.VolunteersCnt = "";
+            OnPropertyChanged(nameof(EventDetails));
             SaveAttending.Execute(null);
         }
 

@@ -230,10 +230,13 @@ namespace CalvaNo.ViewModels
             {
                 IsBusy = true;
                 var secondsSinceEpoch = await _repo.UpdateRemoteSermonNotesAsync(sermon);
-                await _repo.UpdateLocalSermonNotesSyncedAsync(sermon.ID, secondsSinceEpoch);
                 // The flag is cleared only after both the remote update and the local sync record
-                // succeed, so a failed push leaves it set for a retry.
-                Sermon.IsModified = 0;
+                // succeed, so a failed push (offline it returns 0) leaves it set for a retry.
+                if (secondsSinceEpoch > 0)
+                {
+                    await _repo.UpdateLocalSermonNotesSyncedAsync(sermon.ID, secondsSinceEpoch);
+                    Sermon.IsModified = 0;
+                }
                 IsBusy = false;
             }
         }

@@ -86,8 +86,9 @@ public class SermonsMenuViewModel : BaseViewModel
                     var sermon = await _notesRepo.GetLocalSermonAsync(sermonsToSync[i].ID);
                     var eTag = await _notesRepo.UpdateRemoteSermonNotesAsync(sermon);
                     // Marking synced only after the remote update succeeds keeps a failed push in
-                    // the unsynced list.
-                    await _notesRepo.UpdateLocalSermonNotesSyncedAsync(sermon.ID, eTag);
+                    // the unsynced list (offline the update sends nothing and returns 0).
+                    if (eTag > 0)
+                        await _notesRepo.UpdateLocalSermonNotesSyncedAsync(sermon.ID, eTag);
                 }
             }
 
