@@ -59,11 +59,6 @@ namespace CalvaNo.Host
                 Print("action sheet", $"{a.Title} [{string.Join("/", a.Buttons.Concat(new[] { a.Destruction, a.Cancel }).Where(s => s != null))}] -> {answer}");
                 a.SetResult(answer);
             });
-            MessagingCenter.Subscribe<Page, PromptArguments>(owner, Page.PromptSignalName, (p, a) =>
-            {
-                Print("prompt", $"{a.Title}: {a.Message} -> {a.Cancel}");
-                a.SetResult(null);
-            });
         }
 
         /// <summary>Points the app's settings at the server stand-in: its API and its blob paths.</summary>

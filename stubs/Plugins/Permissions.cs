@@ -1,13 +1,15 @@
 // Stand-in for the Plugin.Permissions package (not served by any registry): the location
-// permission is granted. It answers with Xamarin.Essentials' PermissionStatus, as the app expects.
+// permission is what the phone's user chose, LocationStatus (granted unless a test sets it).
+// Like the real plug-in it declares its own PermissionStatus beside Xamarin.Essentials' one.
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Plugin.Permissions.Abstractions;
-using Xamarin.Essentials;
 
 namespace Plugin.Permissions.Abstractions
 {
     public enum Permission { Location }
+
+    public enum PermissionStatus { Denied, Granted }
 }
 
 namespace Plugin.Permissions
@@ -19,15 +21,19 @@ namespace Plugin.Permissions
 
     public class Permissions
     {
-        public Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission) => Task.FromResult(PermissionStatus.Granted);
+        /// <summary>The user's answer to the location permission; a refusal stays refused when asked again.</summary>
+        public PermissionStatus LocationStatus { get; set; } = PermissionStatus.Granted;
 
-        public Task<bool> ShouldShowRequestPermissionRationaleAsync(Permission permission) => Task.FromResult(false);
+        public Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission) => Task.FromResult(LocationStatus);
+
+        /// <summary>Android asks for the rationale once the user has refused.</summary>
+        public Task<bool> ShouldShowRequestPermissionRationaleAsync(Permission permission) => Task.FromResult(LocationStatus == PermissionStatus.Denied);
 
         public Task<Dictionary<Permission, PermissionStatus>> RequestPermissionsAsync(params Permission[] permissions)
         {
             var result = new Dictionary<Permission, PermissionStatus>();
             foreach (var p in permissions)
-                result[p] = PermissionStatus.Granted;
+                result[p] = LocationStatus;
             return Task.FromResult(result);
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the church's back-end and blob storage: every endpoint of gaps/api.md, answered from the in-memory Store.
+// Stand-in for the church's back-end and blob storage: every endpoint the app calls, answered from the in-memory Store.
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -9,16 +9,13 @@ namespace CalvaNo.Server;
 
 public static class ServerApp
 {
-    /// <summary>The store of the server built last (each Build loads a fresh one from the seed).</summary>
-    public static Store Store { get; private set; }
-
     /// <summary>The store of a given app.</summary>
     public static Store StoreOf(WebApplication app) => app.Services.GetRequiredService<Store>();
 
     /// <summary>The address the app listens on, e.g. "http://127.0.0.1:40123" (after StartAsync or Run).</summary>
     public static string BaseUrl(WebApplication app) => app.Urls.First();
 
-    /// <summary>Args: --urls http://127.0.0.1:PORT (loopback only; port 0 picks a free one) and optionally --seed PATH.</summary>
+    /// <summary>Args: --urls http://127.0.0.1:PORT (loopback only; port 0 picks a free one).</summary>
     public static WebApplication Build(string[] args)
     {
         var b = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
@@ -31,7 +28,7 @@ public static class ServerApp
         }
         b.WebHost.UseUrls(urls);
         b.Logging.SetMinimumLevel(LogLevel.Warning).AddFilter("Microsoft.Hosting.Lifetime", LogLevel.Information);
-        var store = Store = CalvaNo.Server.Store.Load(b.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
+        var store = Store.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"));
         b.Services.AddSingleton(store);
         var app = b.Build();
         Map(app, store);
@@ -39,9 +36,9 @@ public static class ServerApp
     }
 
     /// <summary>Builds and starts a server on a free loopback port; stop it with StopAsync/DisposeAsync.</summary>
-    public static async Task<WebApplication> StartAsync(string seedPath = null)
+    public static async Task<WebApplication> StartAsync()
     {
-        var app = Build(seedPath == null ? ["--urls", "http://127.0.0.1:0"] : ["--urls", "http://127.0.0.1:0", "--seed", seedPath]);
+        var app = Build(["--urls", "http://127.0.0.1:0"]);
         await app.StartAsync();
         return app;
     }
@@ -148,10 +145,7 @@ public static class ServerApp
             s.Announcements.RemoveAll(x => x.ID == a.ID);
             s.Announcements.Add(a);
             if (a.EffectiveCode(now()) == 2 && a.HasNotif && !string.IsNullOrEmpty(a.Notif))
-            {
-                s.Pushes.Add(new Push("cg", a.CG, a.Notif, a.ID));
                 Console.WriteLine($"[push] cg={a.CG}: {a.Notif}");
-            }
             return Json(a.ID);
         });
         Del("/api/Announcements/Announcement", c =>
@@ -220,11 +214,13 @@ public static class ServerApp
                 ? s.Churches.Where(x => x.ZIPCode == Clean(p.ZIPCode)).Select(x => (x, d: 0.0))
                 : s.Churches.Select(x => (x, d: Miles((double)p.Latitude, (double)p.Longitude, x.Latitude, x.Longitude)))
                     .Where(t => t.d <= (p.Miles > 0 ? p.Miles : 50)).OrderBy(t => t.d);
-            return Json(found.Select(t => new
+            var list = found.Select(t => new
             {
                 t.x.CG, t.x.Name, t.x.Adr1, t.x.Adr2, City = $"{t.x.City}, {t.x.St} {t.x.ZIPCode}", LogoURL = ChurchImg(c, t.x.LogoName),
                 t.x.Email, t.x.GivingURL, t.x.WebSiteURL, Miles = Math.Round((decimal)t.d, 2)
-            }));
+            }).ToList();
+            // no church found: null, which the app's ZIP search takes for "none"
+            return Json(list.Count > 0 ? list : null);
         });
 
         // ---- events ----
@@ -377,13 +373,6 @@ public static class ServerApp
             m.ImgName = b.imgName;
             return Done();
         });
-        Get("/api/Members/AppleSignIn", c =>
-        {
-            var m = s.Members.Find(x => x.AppleUserID == Q(c, "userId")) ?? s.Members.Find(x => !string.IsNullOrEmpty(x.AppleUserID));
-            Func<string, string> e = Uri.EscapeDataString;
-            return Results.Redirect($"mysnotes-applesignin://?state={e(Q(c, "state"))}&nonce={e(Q(c, "nonce"))}&userId={e(m?.AppleUserID ?? "000000.stand-in")}" +
-                (m == null ? "" : $"&email={e(m.Email)}&firstName={e(m.FirstName ?? "")}&lastName={e(m.LastName ?? "")}"));
-        });
 
         // ---- prayer requests ----
         Get("/api/PrayerRequests/Member", c => Json(s.Prayers
@@ -465,8 +454,11 @@ public static class ServerApp
         // plain text, not a JSON string: the app reads the body raw
         Get("/api/Sermons/VideoURL", c => Results.Text(
             s.Sermons.Find(x => x.ID == SermonNo(Q(c, "id")) && Eq(x.CG, Q(c, "cg")))?.VideoURL ?? "", "text/plain; charset=utf-8"));
-        Get("/api/Sermons/MemberSermonNotesPDF", c => s.SermonNotes.Find(d => d.ID == Q(c, "id") && Eq(d.MG, Q(c, "mg"))) is { } d
-            ? Results.Bytes(Pdf.Render(d), "application/pdf") : Fail(404, "No notes are stored for that sermon."));
+        // Notes not sent yet (a sermon just taken from New Sermons): the church's sermon itself, its blanks and note boxes empty.
+        Get("/api/Sermons/MemberSermonNotesPDF", c => (s.SermonNotes.Find(d => d.ID == Q(c, "id") && Eq(d.MG, Q(c, "mg")))
+            ?? (s.Sermons.Find(x => x.ID == SermonNo(Q(c, "id"))) is { } x ? new SermonNotesDoc { SermonID = x.ID, CG = x.CG, Church = x.Church,
+                Title = x.Title, SubTitle = x.SubTitle, DateGiven = x.DateGiven, FirstNoteIntro = x.FirstNoteIntro, NoteFragments = x.NoteFragments } : null)) is { } d
+            ? Results.Bytes(Pdf.Render(d), "application/pdf") : Fail(404, "No such sermon."));
         Del("/api/Sermons/DeleteSermonNotes", c => { s.SermonNotes.RemoveAll(d => d.ID == Q(c, "id") && Eq(d.MG, Q(c, "mg"))); return Done(); });
     }
 

@@ -24,7 +24,6 @@ public sealed class Store
     public List<CardSubmission> CardSubmissions { get; set; } = [];
     public List<MailListEntry> MailList { get; set; } = [];
     public List<Email> Emails { get; set; } = [];
-    public List<Push> Pushes { get; set; } = [];
     /// <summary>Blob bytes by "container/name" (containers: profilepictures, announcements, churches).</summary>
     [JsonIgnore] public Dictionary<string, byte[]> Blobs { get; } = [];
     /// <summary>Last participant id handed out, and the last notes timestamp.</summary>
@@ -310,6 +309,3 @@ public class MailListEntry
 
 /// <summary>An e-mail the real back-end would send. Kind is "PasswordReset" or "MailList".</summary>
 public record Email(string Kind, string To, string Subject, string Body, DateTime Sent);
-
-/// <summary>A push notification the real back-end would send to a OneSignal tag (e.g. Tag "cg", Value = the church CG).</summary>
-public record Push(string Tag, string Value, string Text, string AnnouncementID);

@@ -23,8 +23,8 @@ namespace CalvaNo.Tests
             await StartSignedIn();
             // sign-in already pulled Mary's notes for 101; the server now also holds notes for 102
             lock (Store) Store.SermonNotes.Add(NotesDoc(102, "Living Generously", "5/12/24", 1716000000, "Giving", "gratitude"));
-            await Sql("UPDATE NoteFragments SET Text = 'steady' WHERE SermonID = 101 AND NoteOrder = 1 AND FragmentIdx = 2");
-            await Sql("UPDATE Sermons SET IsModified = 1 WHERE ID = 101");
+            await Sql("UPDATE NoteFragments SET Text = ? WHERE SermonID = ? AND NoteOrder = ? AND FragmentIdx = ?", "steady", 101, 1, 2);
+            await Sql("UPDATE Sermons SET IsModified = 1 WHERE ID = ?", 101);
 
             var menu = await OpenNotesTab();
 
@@ -87,6 +87,14 @@ namespace CalvaNo.Tests
             Assert.True(notes.FindByName<View>("videoIcon").IsVisible);
             TestPhone.Tap(notes, "\uf03d");
             await Until(() => StandIn.DeviceCalls.Contains("browser: https://video.example/sermons/faith-that-works?t=0&q=hd"));
+
+            // its notes are not on the server yet: the share hands the sermon itself
+            TestPhone.Tap(notes, "\uf1e0");
+            var path = Path.Combine(StandIn.DataFolder, "cache", "5_19_24_Grace Hill Fellowship_Faith That Works.pdf");
+            await Until(() => StandIn.DeviceCalls.Any(c => c.StartsWith("share: 5_19_24_Grace Hill Fellowship_Faith That Works.pdf")));
+            var text = Encoding.Latin1.GetString(File.ReadAllBytes(path));
+            foreach (var s in new[] { "Faith That Works", "Faith without", "is dead." })
+                Assert.Contains(s, text);
         }
 
         [Fact]
@@ -213,7 +221,7 @@ namespace CalvaNo.Tests
 
         Task<List<T>> Local<T>() where T : new() => App.LocalAsyncDB.Table<T>().ToListAsync();
 
-        Task<int> Sql(string sql) => App.LocalAsyncDB.ExecuteAsync(sql);
+        Task<int> Sql(string sql, params object[] args) => App.LocalAsyncDB.ExecuteAsync(sql, args);
 
         static Server.SermonNotesDoc NotesDoc(int id, string title, string date, long ts, string tag, string answer) => new Server.SermonNotesDoc
         {

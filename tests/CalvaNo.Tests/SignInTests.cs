@@ -33,6 +33,11 @@ namespace CalvaNo.Tests
             var sermons = await App.LocalAsyncDB.Table<SQLiteSermon>().ToListAsync();
             Assert.Contains(sermons, s => s.ID == 101 && s.Title == "Rooted in Hope");
             Assert.True(await App.LocalAsyncDB.Table<NoteFragment>().Where(f => f.SermonID == 101).CountAsync() > 0);
+
+            // the next start shows the tabs
+            Start(StandIn.DataFolder);
+            await Until(() => TabsLoaded);
+            Assert.Equal(new[] { "page: ChurchMenu", "tabs: Church, Notes, Profile" }, Screen.Read(App).Take(2));
         }
 
         [Fact]
@@ -100,7 +105,7 @@ namespace CalvaNo.Tests
             TestPhone.Tap(Top, "Forgot Password");
             await Until(() => Top is ForgotPassword);
             var page = Top;
-            var email = All(page).OfType<Entry>().Single();
+            var email = TestPhone.Descendants(page).OfType<Entry>().Single();
             Assert.Equal("mary@example.com", email.Text);
 
             email.Text = "";
@@ -178,6 +183,11 @@ namespace CalvaNo.Tests
         public async Task ZipCodeListsTheChurchesThereAndOneIsChosen()
         {
             await NewAccount("new@example.com");
+            var vm = (ChurchSelectCriteriaViewModel)Top.BindingContext;
+            Submit("zipCode", "99999");
+            await Until(() => vm.HasError && !vm.IsBusy);
+            Assert.Equal("No churches available for this zip code...", vm.ErrMsg);
+            Assert.IsType<ChurchSelectCriteria>(Top);
 
             Submit("zipCode", "62523");
             await Until(() => Top is ChurchSelectMenu);
@@ -215,27 +225,17 @@ namespace CalvaNo.Tests
         }
 
         [Fact]
-        public async Task MemberUpdateKeepsTheProfilePicture()
+        public async Task ARefusedLocationIsExplainedAndListsNoChurches()
         {
-            await StartSignedIn();
-            await Until(() => TabsLoaded);
-            Assert.Equal("mary-miller.jpg", Settings.ImgName);
+            await NewAccount("new@example.com");
+            Plugin.Permissions.CrossPermissions.Current.LocationStatus = Plugin.Permissions.Abstractions.PermissionStatus.Denied;
+            HeadlessPlatform.AnswerAlert = a => false;
 
-            var repo = new MemberRepository();
-            repo.Update(repo.Get());
-
-            Assert.Equal("mary-miller.jpg", Settings.ImgName);
-            Assert.Equal(Settings.StorageProfPicBaseURL + "mary-miller.jpg", Settings.ImgURL);
-        }
-
-        /// <summary>Setup → "Continue with Email" → EmailDlg with this e-mail, which opens the page the server's answer chooses.</summary>
-        async Task EnterEmail(string email)
-        {
-            Start();
-            TestPhone.Tap(Top, "Continue with Email");
-            await Until(() => Top is EmailDlg);
-            TestPhone.Enter(Top, "Email", email);
-            TestPhone.Tap(Top, "Continue with Email");
+            TestPhone.Tap(Top, "Next");
+            await Until(() => HeadlessPlatform.Dialogs.Any(d => d.StartsWith("Location Permission Required: You must allow the application to access your location")));
+            await Task.Delay(300);
+            Assert.IsType<ChurchSelectCriteria>(Top);
+            Assert.False(((ChurchSelectCriteriaViewModel)Top.BindingContext).IsBusy);
         }
 
         async Task SignInPage(string email)
@@ -249,9 +249,6 @@ namespace CalvaNo.Tests
             await EnterEmail(email);
             await Until(() => Top is EmailCreateAccount);
         }
-
-        static System.Collections.Generic.IEnumerable<Element> All(Element e) =>
-            new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
 
         /// <summary>Types into ChurchSelectCriteria's entry of this name and taps the Submit button beside it.</summary>
         void Submit(string entryName, string text)

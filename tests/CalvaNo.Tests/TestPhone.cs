@@ -30,6 +30,7 @@ namespace CalvaNo.Tests
             PhoneSettings.SignInAs = null;
             PhoneSettings.PickImagePath = null;
             Plugin.Connectivity.CrossConnectivity.Current.IsConnected = true;
+            Plugin.Permissions.CrossPermissions.Current.LocationStatus = Plugin.Permissions.Abstractions.PermissionStatus.Granted;
             Server = await ServerApp.StartAsync();
         }
 
@@ -58,14 +59,20 @@ namespace CalvaNo.Tests
         /// <summary>Starts the app on a new data folder and taps Sign In with this e-mail and password.</summary>
         protected async Task SignIn(string email, string password)
         {
+            await EnterEmail(email);
+            await Until(() => Top is Views.EmailSignIn);
+            TestPhone.Enter(Top, "Password", password);
+            TestPhone.Tap(Top, "Sign In");
+        }
+
+        /// <summary>New data folder: Setup → "Continue with Email" → EmailDlg with this e-mail, which opens the page the server's answer chooses.</summary>
+        protected async Task EnterEmail(string email)
+        {
             Start();
             TestPhone.Tap(Top, "Continue with Email");
             await Until(() => Top is Views.EmailDlg);
             TestPhone.Enter(Top, "Email", email);
             TestPhone.Tap(Top, "Continue with Email");
-            await Until(() => Top is Views.EmailSignIn);
-            TestPhone.Enter(Top, "Password", password);
-            TestPhone.Tap(Top, "Sign In");
         }
 
         /// <summary>The Church tab shows, with its church loaded (the tab's loading is done, not only not yet begun).</summary>

@@ -216,6 +216,8 @@ namespace CalvaNo.UserControls
 
         #endregion Properties
 
+        #region Methods
+
         /// <summary>
         /// IsChecked and IsUnchecked are computed from Value, so these notifications are what make
         /// the XAML swap the two icons, whether Value is set from code or through a binding.
@@ -226,5 +228,7 @@ namespace CalvaNo.UserControls
             checkBox.OnPropertyChanged(nameof(IsChecked));
             checkBox.OnPropertyChanged(nameof(IsUnchecked));
         }
+
+        #endregion Methods
     }
 }

@@ -8,6 +8,7 @@ using System.Windows.Input;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Xamarin.Essentials;
+using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
 using Xamarin.Forms;
 
 namespace CalvaNo.ViewModels
