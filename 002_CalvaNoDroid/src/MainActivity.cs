@@ -7,6 +7,13 @@ using Xamarin.Forms.Platform.Android;
 
 // Setup's DependencyService.Get<IOAuthApple>() needs the shared Apple sign-in service.
 [assembly: Dependency(typeof(CalvaNo.Services.OAuthAppleWebService))]
+// Facebook and Google sign-in are stand-ins (stubs/Android); pictures go through Services/ImageHandler.
+[assembly: Dependency(typeof(CalvaNo.Droid.Stubs.FaceBookSignIn))]
+[assembly: Dependency(typeof(CalvaNo.Droid.Stubs.GoogleSignIn))]
+[assembly: Dependency(typeof(CalvaNo.Droid.Services.ImageHandler))]
+// The icon font families of Styles/AppStyles.xaml, embedded from Assets/ (Font Awesome Free 5).
+[assembly: ExportFont("fa-solid-900.ttf", Alias = "FontAwesomeSolid")]
+[assembly: ExportFont("fa-regular-400.ttf", Alias = "FontAwesomeRegular")]
 namespace CalvaNo.Droid
 {
     [Activity(Label = "CalvaNo", Theme = "@style/MainTheme", MainLauncher = true, Exported = true,
