@@ -454,11 +454,15 @@ public static class ServerApp
         // plain text, not a JSON string: the app reads the body raw
         Get("/api/Sermons/VideoURL", c => Results.Text(
             s.Sermons.Find(x => x.ID == SermonNo(Q(c, "id")) && Eq(x.CG, Q(c, "cg")))?.VideoURL ?? "", "text/plain; charset=utf-8"));
-        // Notes not sent yet (a sermon just taken from New Sermons): the church's sermon itself, its blanks and note boxes empty.
-        Get("/api/Sermons/MemberSermonNotesPDF", c => (s.SermonNotes.Find(d => d.ID == Q(c, "id") && Eq(d.MG, Q(c, "mg")))
-            ?? (s.Sermons.Find(x => x.ID == SermonNo(Q(c, "id"))) is { } x ? new SermonNotesDoc { SermonID = x.ID, CG = x.CG, Church = x.Church,
-                Title = x.Title, SubTitle = x.SubTitle, DateGiven = x.DateGiven, FirstNoteIntro = x.FirstNoteIntro, NoteFragments = x.NoteFragments } : null)) is { } d
-            ? Results.Bytes(Pdf.Render(d), "application/pdf") : Fail(404, "No such sermon."));
+        Get("/api/Sermons/MemberSermonNotesPDF", c =>
+        {
+            var d = s.SermonNotes.Find(d => d.ID == Q(c, "id") && Eq(d.MG, Q(c, "mg")));
+            // Notes not sent yet (a sermon just taken from New Sermons): the church's sermon itself, its blanks and note boxes empty.
+            if (d == null && s.Sermons.Find(x => x.ID == SermonNo(Q(c, "id"))) is { } x)
+                d = new SermonNotesDoc { SermonID = x.ID, CG = x.CG, Church = x.Church, Title = x.Title, SubTitle = x.SubTitle,
+                    DateGiven = x.DateGiven, FirstNoteIntro = x.FirstNoteIntro, NoteFragments = x.NoteFragments };
+            return d != null ? Results.Bytes(Pdf.Render(d), "application/pdf") : Fail(404, "No such sermon.");
+        });
         Del("/api/Sermons/DeleteSermonNotes", c => { s.SermonNotes.RemoveAll(d => d.ID == Q(c, "id") && Eq(d.MG, Q(c, "mg"))); return Done(); });
     }
 
