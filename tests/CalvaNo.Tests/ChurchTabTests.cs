@@ -167,8 +167,10 @@ namespace CalvaNo.Tests
             var card = await Open<CCard>(await SignedIn(), "Connection Card");
             var vm = (ViewModels.CCardViewModel)card.BindingContext;
             await Until(() => !vm.IsBusy && Screen.Read(App).Contains("Submit"));
-            Shows(Screen.Read(App), "Welcome! We are glad you are here.", "Phone", "City", "ZIP", "Add Child", "This is my...", "Second visit",
+            var shown = Screen.Read(App);
+            Shows(shown, "Welcome! We are glad you are here.", "This is my...", "Second visit",
                 "Be baptized", "How did you hear about us?", "Prayer requests or comments");
+            Assert.Empty(shown.Intersect(new[] { "Phone", "City", "ZIP", "Add Child" }));
 
             TestPhone.Tap(card, "Be baptized");
             TestPhone.Tap(card, "Second visit");

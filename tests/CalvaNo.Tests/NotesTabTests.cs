@@ -189,13 +189,19 @@ namespace CalvaNo.Tests
             await StartSignedIn();
             var menu = await OpenNotesTab();
             var notes = await OpenNotes(menu, 101);
+            var vm = (NotesViewModel)notes.BindingContext;
+            // a blank and a note typed, then shared without leaving the page
+            var webView = notes.FindByName<CustomWebView>("webView");
+            webView.InvokeSaveAction(vm.Sermon.NoteFragments.Single(f => f.NoteOrder == 1 && f.FragmentIdx == 2).ID + "|||tether");
+            webView.InvokeSaveAction(vm.Sermon.NoteFragments.Single(f => f.NoteOrder == 3 && f.FragmentIdx == 4).ID + "|||Pray daily");
+            await Until(() => vm.Sermon.IsModified == 1);
 
             TestPhone.Tap(notes, "\uf1e0");
 
             var path = Path.Combine(StandIn.DataFolder, "cache", "5_5_24_Grace Hill Fellowship_Rooted in Hope.pdf");
             await Until(() => StandIn.DeviceCalls.Contains("share: 5_5_24_Grace Hill Fellowship_Rooted in Hope.pdf " + path + " (application/pdf)"));
             var text = Encoding.Latin1.GetString(File.ReadAllBytes(path));
-            foreach (var s in new[] { "Hope is an", "anchor", "source", "Read Hebrews 6:19" })
+            foreach (var s in new[] { "Hope is an", "tether", "source", "Pray daily" })
                 Assert.Contains(s, text);
         }
 

@@ -110,14 +110,18 @@ namespace CalvaNo.Tests
             Assert.Equal("mary-miller.jpg", m.ImgName);
             Assert.EndsWith("/mary-miller.jpg", Settings.ImgURL);
 
-            // with the current password the new one takes: a sign-in on a new data folder needs it
-            page = await Open<MyAccount>(menu, "My Account");
-            ChangePassword(page, "Grace123!", "Hope456!");
-            ((MyAccountViewModel)page.BindingContext).SaveCommand.Execute(((MyAccountViewModel)page.BindingContext).Member);
-            await Until(() => Top is ProfileMenu && !Settings.IsMemberModified);
-            await SignIn("mary@example.com", "Grace123!");
-            await Until(() => Top.BindingContext is EmailLoginViewModel { IsBusy: false, ErrMsg: "The e-mail address or password is incorrect." });
+            // with the current password the new one takes, and the phone keeps it for the next change:
+            // a sign-in on a new data folder needs the last one
+            foreach (var (current, password) in new[] { ("Grace123!", "Hope456!"), (null, "Ironwood^37") })
+            {
+                page = await Open<MyAccount>(menu, "My Account");
+                ChangePassword(page, current, password);
+                ((MyAccountViewModel)page.BindingContext).SaveCommand.Execute(((MyAccountViewModel)page.BindingContext).Member);
+                await Until(() => Top is ProfileMenu && !Settings.IsMemberModified);
+            }
             await SignIn("mary@example.com", "Hope456!");
+            await Until(() => Top.BindingContext is EmailLoginViewModel { IsBusy: false, ErrMsg: "The e-mail address or password is incorrect." });
+            await SignIn("mary@example.com", "Ironwood^37");
             await Until(() => TabsLoaded);
         }
 
@@ -144,11 +148,14 @@ namespace CalvaNo.Tests
             Field(page, "Occupation").Text = "Doctor";
             Field(page, "Birthday").Text = "4/1/1986";
             Field(page, "Favorite Bible verse").Text = "John 3:16";
+            TestPhone.Tap(page, "Other");
+            OtherText(page).Text = "Gardening";
             vm.SaveCommand.Execute(vm.Connect);
             await Until(() => Top is ProfileMenu && Store.Profiles["mg-mary"].Occupation == "Doctor");
             var saved = Store.Profiles["mg-mary"];
             Assert.Equal(("217-555-0142", "4/1/1986", "22 Elm St", "Sam"), (saved.Phone, saved.BirthDay, saved.Address.Adr1, saved.Children.Single().FirstName));
             Assert.Contains(saved.ConnectItemData, d => d.ID == "108" && d.Value == "John 3:16");
+            Assert.Contains(saved.ConnectItemData, d => d.ID == "1073" && d.BoolValue && d.Value == "Gardening");
 
             // the next start shows what was saved
             Start(StandIn.DataFolder);
@@ -159,6 +166,11 @@ namespace CalvaNo.Tests
             foreach (var text in new[] { "217-555-0142", "Doctor", "4/1/1986", "Sam", "John 3:16" })
                 Assert.Contains(text, screen);
             Assert.DoesNotContain("Lily", screen);
+            // the saved "Other" text is in its box, and its edit is what the next save posts
+            Assert.Equal("Gardening", OtherText(page).Text);
+            OtherText(page).Text = "Birding";
+            ((ProfileViewModel)page.BindingContext).SaveCommand.Execute(((ProfileViewModel)page.BindingContext).Connect);
+            await Until(() => Top is ProfileMenu && Store.Profiles["mg-mary"].ConnectItemData.Any(d => d.ID == "1073" && d.Value == "Birding"));
         }
 
         [Fact]
@@ -280,10 +292,12 @@ namespace CalvaNo.Tests
             return TestPhone.Descendants(row).OfType<Entry>().First();
         }
 
+        static Entry OtherText(Page page) => TestPhone.Descendants(page).OfType<Entry>().Single(e => e.BindingContext is Models.ConnectItem { ID: "1073" });
+
         static void ChangePassword(Page page, string current, string password)
         {
             var entries = TestPhone.Descendants(page).OfType<Entry>().Where(e => e.IsPassword).ToList();
-            (entries[0].Text, entries[1].Text, entries[2].Text) = (current, password, password);
+            (entries[0].Text, entries[1].Text, entries[2].Text) = (current ?? entries[0].Text, password, password);
         }
 
         static string ShownPicture(ProfileMenu menu) =>

@@ -119,7 +119,7 @@ namespace CalvaNo.Services
                 Settings.ImgURL = Settings.StorageProfPicBaseURL + Settings.StorageDefaultProfPic;
             }
 
-            Settings.PW = data.PW;
+            Settings.PW = string.IsNullOrEmpty(data.NewPW) ? data.PW : data.NewPW;
             Settings.AuthMethod = data.AuthMethod;
             Settings.AppleUserID = data.AppleUserID;
             Settings.IsMarried = data.IsMarried;

@@ -98,6 +98,9 @@ namespace CalvaNo.Services
                     {
                         profile.ConnectItems[i].BoolValue = member.ConnectItemData[idx].BoolValue;
                         profile.ConnectItems[i].Value = member.ConnectItemData[idx].Value;
+                        // the text box of a choice binds EnteredText
+                        if (profile.ConnectItems[i].HasTextBox)
+                            profile.ConnectItems[i].EnteredText = member.ConnectItemData[idx].Value;
                     }
                 }
             }

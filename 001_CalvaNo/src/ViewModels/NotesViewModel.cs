@@ -188,6 +188,8 @@ namespace CalvaNo.ViewModels
             ToggleUnderline = new Command<CustomWebView>((webView) => { webView.Eval("zalvitiaMobileEditor.setFormatting({ tagName: 'u'})"); });
             ShareNotesPDF = new Command(async () => 
             {
+                // Notes typed on the page are pushed first, so the server's PDF holds them.
+                await UpdateNotesAsync(Sermon);
                 IsBusy = true;            
                 // Needs Sermon to be loaded first; the page is told to share only after the bytes
                 // have arrived and IsBusy is cleared.
