@@ -109,6 +109,7 @@ namespace CalvaNo.Droid.CustomRenderers
     public class CustomOnTouchListener : Java.Lang.Object, Android.Views.View.IOnTouchListener
     {
         float oldX = 0f;
+        float oldY = 0f;
         float newX;
         CustomWebView _webView;
         public CustomOnTouchListener(CustomWebView webView)
@@ -120,15 +121,16 @@ namespace CalvaNo.Droid.CustomRenderers
             if (e.Action == global::Android.Views.MotionEventActions.Down)
             {
                 oldX = e.GetX(0);
+                oldY = e.GetY(0);
             }
 
             if (e.Action == global::Android.Views.MotionEventActions.Up)
             {
                 newX = e.GetX();
 
-                // Any rightward movement between down and up counts as a back swipe. For example,
-                // down at 100 and up at 101 goes back.
-                if(newX - oldX > 0)
+                // A back swipe moves right by at least 100 dp, and more across than up or down, so a
+                // tap or a vertical scroll with a little drift does not go back.
+                if(newX - oldX > 100 * v.Resources.DisplayMetrics.Density && newX - oldX > System.Math.Abs(e.GetY() - oldY))
                 {
                     _webView.BackCommand.Execute(null);
                 }

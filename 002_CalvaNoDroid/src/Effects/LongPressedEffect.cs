@@ -56,12 +56,12 @@ namespace CalvaNo.Droid.Effects
             {
                 if (Control != null)
                 {
-                    Control.LongClickable = true;
+                    Control.LongClickable = false;
                     Control.LongClick -= Control_LongClick;
                 }
                 else
                 {
-                    Container.LongClickable = true;
+                    Container.LongClickable = false;
                     Container.LongClick -= Control_LongClick;
                 }
 
