@@ -70,7 +70,7 @@ namespace CalvaNo
             });
 
             //Initialize table structures for all Models in the LocalSqlite folder WITHOUT seeding test data
-            InitLocalDB.InitTables(false);
+            InitLocalDB.InitTables(false).Wait();
             Settings.SeedWithTestData = false;
 
             if (Settings.ImgName.Length == 0)
@@ -102,6 +102,8 @@ namespace CalvaNo
         static void HandleNotificationOpened(OSNotificationOpenedResult result)
         {
             OSNotification notification = result.notification;
+            if (notification.payload.additionalData == null)
+                return;
             if (notification.payload.additionalData.ContainsKey("prayerId"))
             {
                 Application.Current.MainPage = new NavigationPage(

@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Essentials (its netstandard build throws for every device call): the file
 // system is the phone's data folder, the share sheet, browser, e-mail composer and dialer record
-// and print what they are given, and the location is the one a test or driver set.
+// and print what they are given, the location is the one a test or driver set, and secure storage
+// (the phone's keystore) is a file of its own in the data folder, apart from the app's preferences.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,6 +43,34 @@ namespace Xamarin.Essentials
     {
         public string Title { get; set; }
         public ShareFile File { get; set; }
+    }
+
+    public static class SecureStorage
+    {
+        static string Path => System.IO.Path.Combine(StandIn.DataFolder, "keystore.json");
+
+        public static Task<string> GetAsync(string key)
+        {
+            lock (typeof(SecureStorage))
+                return Task.FromResult(Read().TryGetValue(key, out var value) ? value : null);
+        }
+
+        public static Task SetAsync(string key, string value)
+        {
+            if (value == null)
+                throw new ArgumentNullException(nameof(value));
+            lock (typeof(SecureStorage))
+            {
+                var values = Read();
+                values[key] = value;
+                File.WriteAllText(Path, Newtonsoft.Json.JsonConvert.SerializeObject(values));
+            }
+            return Task.CompletedTask;
+        }
+
+        static Dictionary<string, string> Read() => File.Exists(Path)
+            ? Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(Path))
+            : new Dictionary<string, string>();
     }
 
     public static class Share

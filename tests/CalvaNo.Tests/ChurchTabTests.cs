@@ -47,6 +47,12 @@ namespace CalvaNo.Tests
             menu = await Loaded();
             await Until(() => !menu.FindByName<ListView>("ChurchMenuListView").IsVisible);
             Assert.Contains("Your church's subscription has expired.  You can still access your saved sermon notes...", Screen.Read(App));
+
+            // the server no longer knows the church: the tab keeps the one saved on the phone
+            lock (Store) Store.Churches.Remove(Store.ChurchByCG("cg-grace"));
+            Start(StandIn.DataFolder);
+            menu = await Loaded();
+            Assert.Contains("Grace Hill Fellowship", Screen.Texts((View)menu.FindByName<ListView>("ChurchMenuListView").Header));
         }
 
         [Fact]
@@ -122,10 +128,23 @@ namespace CalvaNo.Tests
             await ActOnComment(page, added, "Edit");
             Assert.Equal("Thank you all!", vm.EditedComment);
             vm.EditedComment = "Thank you, everyone!";
+            // an unreachable server: the edit stays open and is not shown as saved
+            Helpers.Settings.BaseURL = "http://127.0.0.1:9";
+            TestPhone.Tap(Header(page), "Save");
+            await Until(() => vm.HasError && !vm.IsBusy);
+            Assert.DoesNotContain("Mary Miller: Thank you, everyone!", Screen.Read(App));
+            Assert.Same(added, vm.CurrentComment);
+            Helpers.Settings.BaseURL = Url;
             TestPhone.Tap(Header(page), "Save");
             await Until(() => Screen.Read(App).Contains("Mary Miller: Thank you, everyone!"));
             await Until(() => { lock (Store) return Store.PrayerComments.Single(c => c.ID == added.ID).Comment == "Thank you, everyone!"; });
 
+            // a server that refuses the delete: the comment stays listed
+            Helpers.Settings.BaseURL = Url + "/down";
+            await ActOnComment(page, added, "Delete");
+            await Until(() => vm.ErrMsg == "Not Found" && !vm.IsBusy);
+            Assert.Equal(3, vm.Comments.Count);
+            Helpers.Settings.BaseURL = Url;
             await ActOnComment(page, added, "Delete");
             await Until(() => { lock (Store) return vm.Comments.Count == 2 && Store.PrayerComments.All(c => c.ID != added.ID); });
 
@@ -154,8 +173,10 @@ namespace CalvaNo.Tests
                 await Until(() => avm.Comments != null && Header(news).FindByName<View>("commentBox").IsVisible);
                 avm.EditedComment = "what a zorbleflap";
                 TestPhone.Tap(Header(news), "Add");
+                avm.EditedComment = "what a \ngrumbledonk";
+                TestPhone.Tap(Header(news), "Add");
                 await Task.Delay(300);
-                Assert.Equal(2, HeadlessPlatform.Dialogs.Count(d => d.Contains(message ?? Helpers.Settings.MutedMsg)));
+                Assert.Equal(3, HeadlessPlatform.Dialogs.Count(d => d.Contains(message ?? Helpers.Settings.MutedMsg)));
                 Assert.Equal((2, 2), (pvm.Comments.Count, avm.Comments.Count));
                 lock (Store) Assert.Equal(5, Store.PrayerComments.Count + Store.AnnouncementComments.Count);
             }
@@ -388,6 +409,8 @@ namespace CalvaNo.Tests
         public async Task TappedNotificationOpensItsPrayerOrAnnouncementAndLeavesToTheTabs()
         {
             await SignedIn();
+            Com.OneSignal.OneSignal.Current.DeliverOpened(null);
+            Assert.IsType<ChurchMenu>(Top);
             foreach (var (key, id, text) in new[] { ("prayerId", "p1", "Healing for my aunt"), ("announcementId", "an2", "New Sermon Series: Rooted") })
             {
                 Com.OneSignal.OneSignal.Current.DeliverOpened(new Dictionary<string, object> { [key] = id });

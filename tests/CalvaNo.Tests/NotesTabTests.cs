@@ -22,7 +22,7 @@ namespace CalvaNo.Tests
         {
             await StartSignedIn();
             // sign-in already pulled Mary's notes for 101; the server now also holds notes for 102
-            lock (Store) Store.SermonNotes.Add(NotesDoc(102, "Living Generously", "5/12/24", 1716000000, "Giving", "gratitude"));
+            lock (Store) Store.SermonNotes.Add(NotesDoc(102, "Living Generously", "5/19/24", 1716000000, "Giving", "gratitude"));
             await Sql("UPDATE NoteFragments SET Text = ? WHERE SermonID = ? AND NoteOrder = ? AND FragmentIdx = ?", "steady", 101, 1, 2);
             await Sql("UPDATE Sermons SET IsModified = 1 WHERE ID = ?", 101);
 
@@ -41,11 +41,12 @@ namespace CalvaNo.Tests
             // sorted by date modified: 101 was just saved
             Assert.Equal(new[] { "Rooted in Hope", "Living Generously" }, Titles(menu));
 
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-GB");   // a phone that puts the day first
             HeadlessPlatform.AnswerActionSheet = a => "Sort by date given";
             TestPhone.Tap(menu, "\uf0b0");
             await Until(() => Titles(menu).First() == "Living Generously");
             Assert.Equal(2, Settings.SermonsSortCode);
-            Assert.Equal("05/12/24", ((SermonsMenuViewModel)menu.BindingContext).SermonsMenu.MenuItems[0].SortDate);
+            Assert.Equal("05/19/24", ((SermonsMenuViewModel)menu.BindingContext).SermonsMenu.MenuItems[0].SortDate);
 
             var cell = ((ITemplatedItemsView<Cell>)menu.FindByName<ListView>("SermonsMenuListView")).TemplatedItems[0];
             ((IMenuItemController)cell.ContextActions.Single(m => m.Text == "Delete")).Activate();
@@ -195,6 +196,17 @@ namespace CalvaNo.Tests
             webView.InvokeSaveAction(vm.Sermon.NoteFragments.Single(f => f.NoteOrder == 1 && f.FragmentIdx == 2).ID + "|||tether");
             webView.InvokeSaveAction(vm.Sermon.NoteFragments.Single(f => f.NoteOrder == 3 && f.FragmentIdx == 4).ID + "|||Pray daily");
             await Until(() => vm.Sermon.IsModified == 1);
+
+            // an unreachable server: nothing is shared and the notes stay modified
+            var idle = 0;
+            vm.PropertyChanged += (s, e) => { if (e.PropertyName == "IsBusy" && !vm.IsBusy) idle++; };
+            StandIn.DeviceCalls.Clear();
+            Settings.BaseURL = "http://127.0.0.1:9";
+            TestPhone.Tap(notes, "\uf1e0");
+            await Until(() => idle == 2);
+            Assert.Equal(1, vm.Sermon.IsModified);
+            Assert.DoesNotContain(StandIn.DeviceCalls, c => c.StartsWith("share: "));
+            Settings.BaseURL = Url;
 
             TestPhone.Tap(notes, "\uf1e0");
 

@@ -119,6 +119,8 @@ namespace CalvaNo.Tests
                 ((MyAccountViewModel)page.BindingContext).SaveCommand.Execute(((MyAccountViewModel)page.BindingContext).Member);
                 await Until(() => Top is ProfileMenu && !Settings.IsMemberModified);
             }
+            Assert.Equal("Ironwood^37", Settings.PW);
+            Assert.DoesNotContain("Ironwood^37", File.ReadAllText(Path.Combine(StandIn.DataFolder, "settings.json")));
             await SignIn("mary@example.com", "Hope456!");
             await Until(() => Top.BindingContext is EmailLoginViewModel { IsBusy: false, ErrMsg: "The e-mail address or password is incorrect." });
             await SignIn("mary@example.com", "Ironwood^37");
@@ -150,6 +152,12 @@ namespace CalvaNo.Tests
             Field(page, "Favorite Bible verse").Text = "John 3:16";
             TestPhone.Tap(page, "Other");
             OtherText(page).Text = "Gardening";
+            // an unreachable server keeps the page open
+            Settings.BaseURL = "http://127.0.0.1:9";
+            vm.SaveCommand.Execute(vm.Connect);
+            await Until(() => vm.HasError);
+            Assert.Same(page, Top);
+            Settings.BaseURL = Url;
             vm.SaveCommand.Execute(vm.Connect);
             await Until(() => Top is ProfileMenu && Store.Profiles["mg-mary"].Occupation == "Doctor");
             var saved = Store.Profiles["mg-mary"];

@@ -118,6 +118,15 @@ namespace CalvaNo.Tests
 
             Assert.Contains(Store.Emails, e => e.Kind == "PasswordReset" && e.To == "mary@example.com");
             Assert.Contains(HeadlessPlatform.Dialogs, d => d.StartsWith("Attention: An email with a reset password link has been sent to you."));
+
+            // an address with a plus sign reaches the server as typed
+            lock (Store) Store.MemberByEmail("mary@example.com").Email = "mary+church@example.com";
+            await SignInPage("mary+church@example.com");
+            TestPhone.Tap(Top, "Forgot Password");
+            await Until(() => Top is ForgotPassword);
+            TestPhone.Tap(Top, "Submit");
+            await Until(() => Top is EmailSignIn);
+            Assert.Contains(Store.Emails, e => e.Kind == "PasswordReset" && e.To == "mary+church@example.com");
         }
 
         [Fact]
@@ -208,6 +217,11 @@ namespace CalvaNo.Tests
         public async Task LocationListsTheChurchesWithin50MilesWithTheirDistance()
         {
             await NewAccount("new@example.com");
+            var vm = (ChurchSelectCriteriaViewModel)Top.BindingContext;
+            // a phone that cannot tell where it is says so
+            TestPhone.Tap(Top, "Next");
+            await Until(() => vm.HasError && !vm.IsBusy);
+            Assert.Equal("Your location is not available...", vm.ErrMsg);
             try
             {
                 // East of Decatur: Riverside is about 29 miles away, Grace Hill about 66.

@@ -29,7 +29,7 @@ namespace CalvaNo.Helpers
 
                 if (!response.IsSuccessStatusCode)
                 {
-                    var code = response.StatusCode.ToString();
+                    throw new Exception(response.ReasonPhrase);
                 }
             }
         }

@@ -167,10 +167,11 @@ namespace CalvaNo.Helpers
             get => _AppSettings.GetValueOrDefault(nameof(ImgURL), "https://storage.example/images/ProfilePictures/ProfPicPlaceholder.jpg");
             set => _AppSettings.AddOrUpdateValue(nameof(ImgURL), value);
         }
+        // Kept in the platform's secure storage, not in the plain app preferences.
         public static string PW
         {
-            get => _AppSettings.GetValueOrDefault(nameof(PW), "");
-            set => _AppSettings.AddOrUpdateValue(nameof(PW), value);
+            get => Xamarin.Essentials.SecureStorage.GetAsync(nameof(PW)).GetAwaiter().GetResult() ?? "";
+            set => Xamarin.Essentials.SecureStorage.SetAsync(nameof(PW), value ?? "").GetAwaiter().GetResult();
         }
         public static int AuthMethod
         {

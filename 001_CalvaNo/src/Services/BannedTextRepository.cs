@@ -30,8 +30,7 @@ namespace CalvaNo.Services
             var sbSource = new StringBuilder();
 
             // Counts consecutive whitespace so that only the first whitespace in a run ends a
-            // word. Any following whitespace falls into the else branch, where ' ' is dropped and
-            // other whitespace is appended to the word.
+            // word. Any following whitespace falls into the else branch, where it is dropped.
             Byte cSpace = 0;
 
             for (Int32 i = 0, l = data.Length; i < l; ++i)
@@ -90,7 +89,8 @@ namespace CalvaNo.Services
                             sbSource.Append("t");
                             break;
                         default:
-                            sbSource.Append(c);
+                            if (!Char.IsWhiteSpace(c))
+                                sbSource.Append(c);
                             break;
                     }
                 }

@@ -177,7 +177,9 @@ namespace CalvaNo.Services
             {
                 Church newChurch = await SermonNotesAPI.GetDataAsync<Church>("/api/Churches/ChurchSyncV2?" + queryStr);
 
-                await SetChurchSettings(newChurch);
+                // No church (an unknown or removed code) keeps the local settings.
+                if (newChurch != null)
+                    await SetChurchSettings(newChurch);
 
                 return await GetChurchSettings();
             }

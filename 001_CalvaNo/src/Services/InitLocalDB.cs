@@ -8,7 +8,7 @@ namespace CalvaNo.Services
 {
     public static class InitLocalDB
     {
-        public static async void InitTables(bool seedWithTestData)
+        public static async Task InitTables(bool seedWithTestData)
         {
             if (seedWithTestData)
             {

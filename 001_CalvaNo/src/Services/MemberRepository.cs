@@ -28,12 +28,12 @@ namespace CalvaNo.Services
 
         public async Task<bool> EmailExists(string email)
         {
-            return await SermonNotesAPI.GetDataAsync<bool>("/api/Members/EmailExists?email=" + email);
+            return await SermonNotesAPI.GetDataAsync<bool>("/api/Members/EmailExists?email=" + Uri.EscapeDataString(email));
         }
 
         public async Task ForgotPW(string email)
         {
-            await SermonNotesAPI.GetAsync("/api/Members/ForgotPW?email=" + email);
+            await SermonNotesAPI.GetAsync("/api/Members/ForgotPW?email=" + Uri.EscapeDataString(email));
         }
 
         public Member Get()

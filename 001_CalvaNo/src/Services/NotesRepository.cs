@@ -162,14 +162,16 @@ namespace CalvaNo.Services
             {
                 foreach (SermonNotesDoc noteDoc in noteDocs)
                 {
-                    // A sermon that already exists only has its fragments replaced; its title,
-                    // tags and timestamp stay as they were. This path does not look at IsModified,
-                    // so unsynced local edits to fragments are overwritten.
+                    // A sermon that already exists has its fragments replaced and takes the server's
+                    // timestamp, so it is not pulled again; its title and tags stay as they were.
+                    // This path does not look at IsModified, so unsynced local edits to fragments
+                    // are overwritten.
                     var sermon  = await App.LocalAsyncDB.Table<SQLiteSermon>().Where(x => x.ID == noteDoc.SermonID).FirstOrDefaultAsync();
 					if (sermon != null)
                     {
 						await App.LocalAsyncDB.ExecuteAsync("DELETE FROM NoteFragments WHERE SermonID = " + noteDoc.SermonID.ToString());
                         await AddLocalNoteFragmentsAsync(noteDoc.SermonID.ToString(), noteDoc.NoteFragments);
+                        await App.LocalAsyncDB.ExecuteAsync("UPDATE Sermons SET UnixTimeStamp = ? WHERE ID = ?", noteDoc.UnixTimeStamp, noteDoc.SermonID);
                     }
                     else
                     {

@@ -49,7 +49,7 @@ namespace CalvaNo.Services
             if (sermons == null)
                 return GetMenu(menuItems);
             else if (Settings.SermonsSortCode == 2)
-                return GetMenu(menuItems.OrderByDescending(i => Convert.ToDateTime(i.DateGiven)).ToList());
+                return GetMenu(menuItems.OrderByDescending(i => Convert.ToDateTime(i.DateGiven, System.Globalization.CultureInfo.InvariantCulture)).ToList());
             else
                 return GetMenu(menuItems.OrderByDescending(i => i.UnixTimeStamp).ToList());
         }
@@ -105,8 +105,8 @@ namespace CalvaNo.Services
                     new NoteFragment (){ SermonID = 8, NoteOrder = 13, FragmentIdx = 1, CharCount = 4, HasData = 1 },
                     new NoteFragment (){ SermonID = 8, NoteOrder = 13, FragmentIdx = 2, Text = "purity enaminates from", HasData = 0, FontStyle = "r", FragType = "T"} ,
                     new NoteFragment (){ SermonID = 8, NoteOrder = 13, FragmentIdx = 3, CharCount = 4, HasData = 1} ,
-                    new NoteFragment (){ SermonID = 8, NoteOrder = 13, FragmentIdx = 2, Text = ".", HasData = 0, FontStyle = "r", FragType = "T"} ,
-                    new NoteFragment (){ SermonID = 8, NoteOrder = 15, FragmentIdx = 4, HasData = 1, FragType = "C" },
+                    new NoteFragment (){ SermonID = 8, NoteOrder = 13, FragmentIdx = 4, Text = ".", HasData = 0, FontStyle = "r", FragType = "T"} ,
+                    new NoteFragment (){ SermonID = 8, NoteOrder = 13, FragmentIdx = 5, HasData = 1, FragType = "C" },
                     new NoteFragment (){ SermonID = 8, NoteOrder = 16, FragmentIdx = 1, Text = "The", HasData = 0, FontStyle = "r", FragType = "T" },
                     new NoteFragment (){ SermonID = 8, NoteOrder = 16, FragmentIdx = 2, CharCount = 4, HasData = 1},
                     new NoteFragment (){ SermonID = 8, NoteOrder = 16, FragmentIdx = 3, Text = "of God and the", HasData = 0, FontStyle = "r", FragType = "T"},
@@ -171,8 +171,8 @@ namespace CalvaNo.Services
                         new NoteFragment (){ SermonID = 0, NoteOrder = 3, FragmentIdx = 4, CharCount = 7, HasData = 1 },
                         new NoteFragment (){ SermonID = 0, NoteOrder = 3, FragmentIdx = 5, Text = "in your heart God raised him from the dead, you will be", HasData = 0, FontStyle = "r", FragType = "T" },
                         new NoteFragment (){ SermonID = 0, NoteOrder = 3, FragmentIdx = 6, CharCount = 5, HasData = 1 },
-                        new NoteFragment (){ SermonID = 0, NoteOrder = 3, FragmentIdx = 6, Text = ".", HasData = 0, FontStyle = "r", FragType = "T" },
-                        new NoteFragment (){ SermonID = 0, NoteOrder = 3, FragmentIdx = 7, HasData = 1, FragType = "C" }});
+                        new NoteFragment (){ SermonID = 0, NoteOrder = 3, FragmentIdx = 7, Text = ".", HasData = 0, FontStyle = "r", FragType = "T" },
+                        new NoteFragment (){ SermonID = 0, NoteOrder = 3, FragmentIdx = 8, HasData = 1, FragType = "C" }});
 
                     stTask = App.LocalAsyncDB.InsertAllAsync(new List<SermonTag>()
                     { new SermonTag() { SermonID = 0, Tag = "God"}, new SermonTag() { SermonID = 0, Tag = "Love"},
@@ -260,9 +260,9 @@ namespace CalvaNo.Services
             {
                 if (Settings.SermonsSortCode == 2)
                 {
-                    // Convert.ToDateTime uses the current culture, so "6/18/17" parses as 18 June
-                    // 2017 only where month comes first.
-                    sortDate = Convert.ToDateTime(sermon.DateGiven).ToString("MM/dd/yy");
+                    // Dates are written month first, so "6/18/17" parses as 18 June 2017 in every
+                    // culture.
+                    sortDate = Convert.ToDateTime(sermon.DateGiven, System.Globalization.CultureInfo.InvariantCulture).ToString("MM/dd/yy");
                 }
                 else if (sermon.UnixTimeStamp > 0)
                 {

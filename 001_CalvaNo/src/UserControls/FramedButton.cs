@@ -42,11 +42,10 @@ namespace CalvaNo.UserControls
                         break;
                     case 3:
                         var windowsPhoneNumberDialerResult = AppUtilities.OpenPhoneDialer(p.Content);
-                        // A non-empty string from the dialer is treated as an error message and
-                        // thrown from the async tap handler.
+                        // A non-empty string from the dialer is an error message, shown to the user.
                         if (windowsPhoneNumberDialerResult.Length > 0)
                         {
-                            throw new Exception(windowsPhoneNumberDialerResult);
+                            await Application.Current.MainPage.DisplayAlert("System Error", windowsPhoneNumberDialerResult, "OK");
                         }
                         break;
                 }

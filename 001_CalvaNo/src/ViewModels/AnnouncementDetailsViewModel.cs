@@ -116,7 +116,7 @@ namespace CalvaNo.ViewModels
             // Kept in a bound property so the page can read the announcement id.
             AnnouncementID = _id;
             #region Sets Commands
-            EditComment = new Command(() =>
+            EditComment = new Command(async () =>
             {
                 // Editing goes through the same mute, empty and banned-word checks as adding.
                 if (!IsValidComment())
@@ -124,12 +124,23 @@ namespace CalvaNo.ViewModels
                 // The index is taken before the fields change so the matching row in Comments can
                 // be updated afterwards.
                 var index = Comments.IndexOf(CurrentComment);
+                var storedComment = CurrentComment.Comment;
                 CurrentComment.Comment = EditedComment;
                 CurrentComment.ByAndComment = CurrentComment.By + ": " + EditedComment;
                 IsBusy = true;
-                // The update is not awaited, so IsBusy is cleared straight away and a failed save
-                // is not seen here.
-                _commentsRepo.UpdateAsync(CurrentComment);
+                // A failed save keeps the edit open and puts the stored text back in the comment.
+                try
+                {
+                    await _commentsRepo.UpdateAsync(CurrentComment);
+                }
+                catch (Exception e)
+                {
+                    CurrentComment.Comment = storedComment;
+                    CurrentComment.ByAndComment = CurrentComment.By + ": " + storedComment;
+                    ErrMsg = e.Message;
+                    IsBusy = false;
+                    return;
+                }
                 IsBusy = false;
                 // The display item does not notify, so the row is replaced to show the edited text.
                 Comments[index] = CurrentComment;
@@ -199,12 +210,20 @@ namespace CalvaNo.ViewModels
     }
 
     //Delete a comment from the announcement
-    public void DeleteComment()
+    public async Task DeleteComment()
     {
         IsBusy = true;
-        // The delete is not awaited; the row is removed from the list whether or not the store
-        // delete succeeds.
-        _commentsRepo.DeleteAsync(CurrentComment.ID); 
+        // The row is removed only once the store delete has succeeded.
+        try
+        {
+            await _commentsRepo.DeleteAsync(CurrentComment.ID);
+        }
+        catch (Exception e)
+        {
+            ErrMsg = e.Message;
+            IsBusy = false;
+            return;
+        }
         Comments.Remove(CurrentComment);
         CurrentComment = null;
         IsBusy = false;

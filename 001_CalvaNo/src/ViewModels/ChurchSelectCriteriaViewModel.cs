@@ -218,9 +218,10 @@ namespace CalvaNo.ViewModels
 
                     var location = await Geolocation.GetLocationAsync(new GeolocationRequest(GeolocationAccuracy.Medium));
 
-                    // A null location ends silently with IsBusy still set, since no branch below
-                    // clears it.
-                    if (location != null)
+                    // A null location (the phone cannot tell) is reported; IsBusy is cleared below.
+                    if (location == null)
+                        ErrMsg = "Your location is not available...";
+                    else
                     {
                         var reply = await _repo.GetChurchesAsync
                             (new ChurchSearchParams()
@@ -262,8 +263,6 @@ namespace CalvaNo.ViewModels
                 }
                 catch (FeatureNotSupportedException fnsEx)
                 {
-                    // None of these handlers clear IsBusy, so after an exception the indicator
-                    // keeps showing.
                     ErrMsg = fnsEx.Message;
                 }
                 catch (PermissionException pEx)
@@ -273,6 +272,14 @@ namespace CalvaNo.ViewModels
                 catch (Exception ex)
                 {
                     ErrMsg = ex.Message;
+                }
+                finally
+                {
+                    // Every way out, an error included, ends the busy indicator.
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        IsBusy = false;
+                    });
                 }
             });
             //*******************************
@@ -306,7 +313,7 @@ namespace CalvaNo.ViewModels
                 Churches = reply;
 
                 // Churches in range?
-                if (Churches == null)
+                if (Churches == null || Churches.Count == 0)
                 {
                     ErrMsg = "No churches available for this zip code...";
 

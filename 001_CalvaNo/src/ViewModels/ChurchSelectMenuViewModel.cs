@@ -70,22 +70,23 @@ namespace CalvaNo.ViewModels
             //----------------------------------------
             IMemberRepository memberRepo = new RepositoryLocator().GetService<IMemberRepository>();
 
+            // A failed cloud update propagates to the caller, and no message is sent.
+            await memberRepo.UpdateCloudAsync(memberRepo.Get());
+
             //Attempt to Update the email list 
             if (Caller == "AccountSetup")
             {
-                // For AccountSetup the cloud update and the email list addition run at the same
-                // time. A failure in either one propagates to the caller, and no message is sent.
-                await Task.WhenAll(new List<Task>()
+                // Failure to join the email list never blocks the member update that succeeded.
+                try
                 {
-                    memberRepo.UpdateCloudAsync(memberRepo.Get()),
-                    memberRepo.AddToEmailListAsync()
-                });
+                    await memberRepo.AddToEmailListAsync();
+                }
+                catch (Exception)
+                {
+                    // In the rare case it did not save.
+                }
             }
-            else
-            {
-                await memberRepo.UpdateCloudAsync(memberRepo.Get());
-            }
-            // Reached only when every update above completed without throwing.
+            // Reached only when the cloud update completed without throwing.
             MessagingCenter.Send<ChurchSelectMenuViewModel>(this, "MemberUpdatedInCloud");
         }
     }

@@ -192,10 +192,21 @@ namespace CalvaNo.ViewModels
                 await UpdateNotesAsync(Sermon);
                 IsBusy = true;            
                 // Needs Sermon to be loaded first; the page is told to share only after the bytes
-                // have arrived and IsBusy is cleared.
-                NotesPDFFile = await _repo.GetRemoteSermonNotesPDFByteArrayAsync(Sermon.ID);
+                // have arrived and IsBusy is cleared. A failed download shares nothing.
+                try
+                {
+                    NotesPDFFile = await _repo.GetRemoteSermonNotesPDFByteArrayAsync(Sermon.ID);
+                }
+                catch (Exception e)
+                {
+                    ErrMsg = e.Message;
+                    IsBusy = false;
+                    return;
+                }
                 IsBusy = false;            
-                MessagingCenter.Send(this, "NotesPDFByteArrayDownloaded");
+                // No bytes come offline or when the server refuses.
+                if (NotesPDFFile.FileContents != null)
+                    MessagingCenter.Send(this, "NotesPDFByteArrayDownloaded");
             });
         }
 
@@ -231,13 +242,21 @@ namespace CalvaNo.ViewModels
             if (Sermon.IsModified == 1)
             {
                 IsBusy = true;
-                var secondsSinceEpoch = await _repo.UpdateRemoteSermonNotesAsync(sermon);
                 // The flag is cleared only after both the remote update and the local sync record
-                // succeed, so a failed push (offline it returns 0) leaves it set for a retry.
-                if (secondsSinceEpoch > 0)
+                // succeed, so a failed push (offline it returns 0, or it throws) leaves it set for a
+                // retry.
+                try
                 {
-                    await _repo.UpdateLocalSermonNotesSyncedAsync(sermon.ID, secondsSinceEpoch);
-                    Sermon.IsModified = 0;
+                    var secondsSinceEpoch = await _repo.UpdateRemoteSermonNotesAsync(sermon);
+                    if (secondsSinceEpoch > 0)
+                    {
+                        await _repo.UpdateLocalSermonNotesSyncedAsync(sermon.ID, secondsSinceEpoch);
+                        Sermon.IsModified = 0;
+                    }
+                }
+                catch (Exception e)
+                {
+                    ErrMsg = e.Message;
                 }
                 IsBusy = false;
             }

@@ -54,7 +54,7 @@ namespace CalvaNo.ViewModels
         {
             _id = id;
             PrayerID = _id;
-            EditComment = new Command(() =>
+            EditComment = new Command(async () =>
             {
                 // Muted users, empty text and banned words all end the edit before anything
                 // changes.
@@ -62,14 +62,25 @@ namespace CalvaNo.ViewModels
                 // The index is taken before the comment is changed so the same list entry can be
                 // updated below.
                 int idx = Comments.IndexOf(CurrentComment);
+                var storedComment = CurrentComment.Comment;
                 CurrentComment.Comment = EditedComment;
                 // ByAndComment is the display string "By: comment" and must be rebuilt whenever
                 // Comment changes.
                 CurrentComment.ByAndComment = CurrentComment.By + ": " + EditedComment;
                 IsBusy = true;
-                // The update is not awaited, so IsBusy is cleared at once and save failures are
-                // not seen here.
-                _repo.UpdateCommentAsync(CurrentComment);
+                // A failed save keeps the edit open and puts the stored text back in the row.
+                try
+                {
+                    await _repo.UpdateCommentAsync(CurrentComment);
+                }
+                catch (Exception e)
+                {
+                    CurrentComment.Comment = storedComment;
+                    CurrentComment.ByAndComment = CurrentComment.By + ": " + storedComment;
+                    ErrMsg = e.Message;
+                    IsBusy = false;
+                    return;
+                }
                 IsBusy = false;
                 Comments[idx].ByAndComment = CurrentComment.ByAndComment;
                 CurrentComment = null;
@@ -129,21 +140,38 @@ namespace CalvaNo.ViewModels
             MessagingCenter.Send(this, "ClearCommentEditor");
         }
 
-        public void DeleteComment()
+        public async Task DeleteComment()
         {
             IsBusy = true;
-            // The delete is not awaited; the comment leaves the list whether or not the server
-            // call succeeds.
-            _repo.DeleteCommentAsync(CurrentComment.ID);
+            // The comment leaves the list only once the server has deleted it.
+            try
+            {
+                await _repo.DeleteCommentAsync(CurrentComment.ID);
+            }
+            catch (Exception e)
+            {
+                ErrMsg = e.Message;
+                IsBusy = false;
+                return;
+            }
             Comments.Remove(CurrentComment);
             CurrentComment = null;
             IsBusy = false;
         }
 
-        public void DeletePrayer()
+        public async Task DeletePrayer()
         {
             IsBusy = true;
-            _repo.DeletePrayerRequestAsync(_id);
+            // A failed delete is kept in ErrMsg, so the page knows the prayer is still there.
+            ErrMsg = "";
+            try
+            {
+                await _repo.DeletePrayerRequestAsync(_id);
+            }
+            catch (Exception e)
+            {
+                ErrMsg = e.Message;
+            }
             IsBusy = false;
         }
 

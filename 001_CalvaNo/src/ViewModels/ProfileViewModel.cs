@@ -13,11 +13,18 @@ public class ProfileViewModel : ConnectViewModel
 
     public ProfileViewModel()
     {
-        SaveCommand = new Command<Connect>((data) =>
+        SaveCommand = new Command<Connect>(async (data) =>
         {
-            // Not awaited, so the page goes back before the update finishes and a failure here is
-            // not seen.
-            _repo.UpdateAsync(data);
+            // The page goes back only once the update is sent; a failed update keeps it open.
+            try
+            {
+                await _repo.UpdateAsync(data);
+            }
+            catch (System.Exception e)
+            {
+                ErrMsg = e.Message;
+                return;
+            }
             BackCommand.Execute(this);
         });
 

@@ -141,7 +141,7 @@ namespace CalvaNo.Views
                 {
                     // DeleteComment clears CurrentComment, so an edit in progress ends with it.
                     _vm.CurrentComment = comment;
-                    _vm.DeleteComment();
+                    await _vm.DeleteComment();
                     SetEditing(false);
                     _vm.EditedComment = "";
                 }

@@ -65,7 +65,7 @@ namespace CalvaNo.Views
                 if (_vm.Caller == "AccountSetup")
                 {
                     await DisplayAlert("Account Setup Completed", "You have selected " + Settings.CName + " as your church.  This can be changed in your profile at any time", "OK");
-                    await Navigation.PushAsync(new MainPage());
+                    Application.Current.MainPage = new MainPage();
                 }
                 else
                 {

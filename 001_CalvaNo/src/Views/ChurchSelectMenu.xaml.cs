@@ -50,7 +50,7 @@ namespace CalvaNo.Views
                     // Settings.CName is read when the message arrives, so the sender must have
                     // saved the new church before sending.
                     await DisplayAlert("Account Setup Completed", "You have selected " + Settings.CName + " as your church.  This can be changed in your profile at any time", "OK");
-                    await Navigation.PushAsync(new MainPage());
+                    Application.Current.MainPage = new MainPage();
                 }
                 else {
                     await DisplayAlert("Home Church Updated", "You have selected " + Settings.CName + " as your church.", "OK");

@@ -117,7 +117,7 @@ namespace CalvaNo.Views
             webViewContent.Append(@"<span style=""color: " + webViewTextColor + @""">" + WebUtility.HtmlEncode(_vm.Sermon.SubTitle) + @"</span>");
             webViewContent.Append(@"</div>");
             webViewContent.Append(@"<div style=""text-align: center; font-family: LatoItalic;"">");
-            webViewContent.Append(@"<span style=""color: " + webViewTextColor + @""">" + Convert.ToDateTime(_vm.Sermon.DateGiven).ToString("MM/dd/yy") + @" - " + WebUtility.HtmlEncode(_vm.Sermon.Church) + @"</span>");
+            webViewContent.Append(@"<span style=""color: " + webViewTextColor + @""">" + Convert.ToDateTime(_vm.Sermon.DateGiven, System.Globalization.CultureInfo.InvariantCulture).ToString("MM/dd/yy") + @" - " + WebUtility.HtmlEncode(_vm.Sermon.Church) + @"</span>");
             webViewContent.Append(@"</div>");
             webViewContent.Append(@"<br/>");
 

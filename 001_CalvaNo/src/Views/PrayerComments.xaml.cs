@@ -130,7 +130,7 @@ namespace CalvaNo.Views
                 {
                     // DeleteComment clears CurrentComment, so an edit in progress ends with it.
                     _vm.CurrentComment = comment;
-                    _vm.DeleteComment();
+                    await _vm.DeleteComment();
                     SetEditing(false);
                     _vm.EditedComment = "";
                 }
@@ -144,7 +144,12 @@ namespace CalvaNo.Views
                 return;
             }
 
-            _vm.DeletePrayer();
+            await _vm.DeletePrayer();
+            if (_vm.HasError)
+            {
+                await DisplayAlert("System Error", _vm.ErrMsg, "OK");
+                return;
+            }
 
             if (Navigation.NavigationStack.Count <= 1)
             {

@@ -42,16 +42,18 @@ namespace CalvaNo.Views
             // pair must stay balanced or a handler would run twice per message.
             MessagingCenter.Subscribe<SermonsMenuViewModel>(this, "CheckData", (sender) => {
 
-                // Either the icons or the message is switched on here, never switched back off, so
-                // a page that gains or loses its last sermon keeps its earlier state until
-                // rebuilt.
+                // Either the icons or the message shows, so a page that gains or loses its last
+                // sermon switches between them.
                 if (_vm.SermonsMenu == null || _vm.SermonsMenu.MenuItems.Count == 0)
                 {
                     NoDataMsg.Text = "You have not taken notes on any sermons...";
                     NoDataMsg.IsVisible = true;
+                    searchIcon.IsVisible = false;
+                    sortIcon.IsVisible = false;
                 }
                 else
                 {
+                    NoDataMsg.IsVisible = false;
                     searchIcon.IsVisible = true;
                     sortIcon.IsVisible = true;
                 }

@@ -74,7 +74,7 @@ namespace CalvaNo.Views
 			MessagingCenter.Unsubscribe<BaseLoginViewModel>(this, "GoToChurchSelectCriteria");
 			MessagingCenter.Unsubscribe<SetupViewModel>(this, "GoToEmailLogin");
 			MessagingCenter.Unsubscribe<SetupViewModel>(this, "GoToPhoneDlg");
-			MessagingCenter.Unsubscribe<PhoneDlgViewModel>(this, "PhoneNumber");
+			MessagingCenter.Unsubscribe<PhoneDlgViewModel, string>(this, "PhoneNumber");
 			MessagingCenter.Unsubscribe<BaseLoginViewModel>(this, "SyncedWithCloud");
 			MessagingCenter.Unsubscribe<BaseLoginViewModel>(this, "UpdatingProfileImg");
 			// Unsubscribe before calling the base so no handler runs while the page is leaving.
