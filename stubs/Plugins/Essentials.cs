@@ -47,30 +47,14 @@ namespace Xamarin.Essentials
 
     public static class SecureStorage
     {
-        static string Path => System.IO.Path.Combine(StandIn.DataFolder, "keystore.json");
-
-        public static Task<string> GetAsync(string key)
-        {
-            lock (typeof(SecureStorage))
-                return Task.FromResult(Read().TryGetValue(key, out var value) ? value : null);
-        }
+        public static Task<string> GetAsync(string key) =>
+            Task.FromResult(Plugin.Settings.CrossSettings.Open("keystore.json").GetValueOrDefault(key, (string)null));
 
         public static Task SetAsync(string key, string value)
         {
-            if (value == null)
-                throw new ArgumentNullException(nameof(value));
-            lock (typeof(SecureStorage))
-            {
-                var values = Read();
-                values[key] = value;
-                File.WriteAllText(Path, Newtonsoft.Json.JsonConvert.SerializeObject(values));
-            }
+            Plugin.Settings.CrossSettings.Open("keystore.json").AddOrUpdateValue(key, value);
             return Task.CompletedTask;
         }
-
-        static Dictionary<string, string> Read() => File.Exists(Path)
-            ? Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(Path))
-            : new Dictionary<string, string>();
     }
 
     public static class Share

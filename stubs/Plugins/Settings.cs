@@ -37,6 +37,9 @@ namespace Plugin.Settings
             }
         }
 
+        /// <summary>A settings file of its own in the current data folder, read afresh.</summary>
+        internal static ISettings Open(string fileName) => new FileSettings(Path.Combine(StandIn.DataFolder, fileName));
+
         class FileSettings : ISettings
         {
             public readonly string Path;
