@@ -21,7 +21,7 @@ namespace CalvaNo.Services.Interfaces
         Task InitTables(bool seedTables);
     }
 
-    #region repositioins
+    #region repositories
 
     public interface IAnnouncementsRepository
     {
