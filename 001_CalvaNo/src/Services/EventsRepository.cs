@@ -30,11 +30,11 @@ namespace CalvaNo.Services
 
         public async Task<EventsMenu> GetMenuAsync()
         {
-            EventsMenu EventsMenu = new EventsMenu();
+            EventsMenu eventsMenu = new EventsMenu();
             if (CrossConnectivity.Current.IsConnected)
-                EventsMenu.MenuItems = await SermonNotesAPI.GetListAsync<EventsMenuItem>("/api/Schedule/MemberEvents?mg=" + Settings.MG);
+                eventsMenu.MenuItems = await SermonNotesAPI.GetListAsync<EventsMenuItem>("/api/Schedule/MemberEvents?mg=" + Settings.MG);
 
-            return EventsMenu;
+            return eventsMenu;
         }
 
         public async Task<long> UpdateAttendanceAsync(object data)

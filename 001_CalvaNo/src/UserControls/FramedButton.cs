@@ -41,11 +41,11 @@ namespace CalvaNo.UserControls
                         await AppUtilities.OpenEmailApp(new string[] { p.Content });
                         break;
                     case 3:
-                        var windowsPhoneNumberDialerResult = AppUtilities.OpenPhoneDialer(p.Content);
+                        var dialerErr = AppUtilities.OpenPhoneDialer(p.Content);
                         // A non-empty string from the dialer is an error message, shown to the user.
-                        if (windowsPhoneNumberDialerResult.Length > 0)
+                        if (dialerErr.Length > 0)
                         {
-                            await Application.Current.MainPage.DisplayAlert("System Error", windowsPhoneNumberDialerResult, "OK");
+                            await Application.Current.MainPage.DisplayAlert("System Error", dialerErr, "OK");
                         }
                         break;
                 }

@@ -65,9 +65,9 @@ namespace CalvaNo.Views {
 
 		public async void OnItemEdit(object sender, EventArgs e) {
 			MenuItem t = sender as MenuItem;
-			var itemToDel = t.CommandParameter as AnnouncementsMenuItem;
+			var itemToEdit = t.CommandParameter as AnnouncementsMenuItem;
 
-			await DisplayAlert("Edit this announcement?", itemToDel.Title, "Yes", "No");
+			await DisplayAlert("Edit this announcement?", itemToEdit.Title, "Yes", "No");
 		}
 
 

@@ -86,7 +86,7 @@ namespace CalvaNo.Views
             switch (feat.FeatureID)
             {
                 case (byte)PDHelper.FeatureIDEnum.Messages:
-                    pg((int)ChurchMenuViewModel.TabIdxEnum.Messages);
+                    GoToTab((int)ChurchMenuViewModel.TabIdxEnum.Messages);
                     break;
 
                 case (byte)PDHelper.FeatureIDEnum.PrayerRequests:
@@ -106,7 +106,7 @@ namespace CalvaNo.Views
                     break;
 
                 case (byte)PDHelper.FeatureIDEnum.Website:
-                    pg((int)ChurchMenuViewModel.TabIdxEnum.Website);
+                    GoToTab((int)ChurchMenuViewModel.TabIdxEnum.Website);
                     break;
 
                 case (byte)PDHelper.FeatureIDEnum.Announcements:
@@ -124,7 +124,7 @@ namespace CalvaNo.Views
             ChurchMenuListView.SelectedItem = null;
         }
 
-        private void pg(int idx)
+        private void GoToTab(int idx)
         {
             // Parent.Parent is cast straight to TabbedPage, so this page must sit inside a
             // NavigationPage that is a child of a TabbedPage; any other hosting throws

@@ -121,9 +121,9 @@ namespace CalvaNo.Views
             webViewContent.Append(@"</div>");
             webViewContent.Append(@"<br/>");
 
-            int nextFrag = _vm.Sermon.NoteFragments.Count;
-            int orderFrag = nextFrag > 0 ? _vm.Sermon.NoteFragments[0].NoteOrder : 0;
-            for (int i = 0; i < nextFrag; i++)
+            int fragCount = _vm.Sermon.NoteFragments.Count;
+            int prevNoteOrder = fragCount > 0 ? _vm.Sermon.NoteFragments[0].NoteOrder : 0;
+            for (int i = 0; i < fragCount; i++)
             {
                 NoteFragment frag = _vm.Sermon.NoteFragments[i];
 
@@ -139,7 +139,7 @@ namespace CalvaNo.Views
                         webViewContent.Append(@"<br/><br/>");
                         break;
                     default:
-                        if (frag.NoteOrder != orderFrag)
+                        if (frag.NoteOrder != prevNoteOrder)
                         {
                             webViewContent.Append(@"<br/><br/>");
                         }
@@ -163,7 +163,7 @@ namespace CalvaNo.Views
                         break;
                 }
 
-                orderFrag = frag.NoteOrder;
+                prevNoteOrder = frag.NoteOrder;
             }
             webViewContent.Append(@"</body></html>");
 
