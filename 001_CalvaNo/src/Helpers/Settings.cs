@@ -175,7 +175,7 @@ namespace CalvaNo.Helpers
         }
         public static int AuthMethod
         {
-            get => _AppSettings.GetValueOrDefault(nameof(AuthMethod), 0);
+            get => _AppSettings.GetValueOrDefault(nameof(AuthMethod), (int)AuthMethods.Email);
             set => _AppSettings.AddOrUpdateValue(nameof(AuthMethod), value);
         }
         public static string AppleUserID

@@ -121,7 +121,7 @@ namespace CalvaNo.Services
 
             if (data.HasNewFeatureData)
             {
-                var remoteFeatures = Device.Idiom != TargetIdiom.Phone ? data.Features.Where(x => x.ContentType != 3).ToList() : data.Features;
+                var remoteFeatures = Device.Idiom != TargetIdiom.Phone ? data.Features.Where(x => x.ContentType != (byte)PDHelper.ContentType.Phone).ToList() : data.Features;
 
                 var localImgs = (await App.LocalAsyncDB.Table<Feature>().ToListAsync().ConfigureAwait(false)).Select(x => x.ImgName);
                 var remoteImgs = remoteFeatures.Select(x => x.ImgName);

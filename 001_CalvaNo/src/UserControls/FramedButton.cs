@@ -34,13 +34,13 @@ namespace CalvaNo.UserControls
                             await p.OnClickedAsync.Invoke();
                         }
                         break;
-                    case 1:
+                    case (byte)PDHelper.ContentType.HyperLink:
                         await AppUtilities.OpenHyperLink(p.Content);
                         break;
-                    case 2:
+                    case (byte)PDHelper.ContentType.Email:
                         await AppUtilities.OpenEmailApp(new string[] { p.Content });
                         break;
-                    case 3:
+                    case (byte)PDHelper.ContentType.Phone:
                         var dialerErr = AppUtilities.OpenPhoneDialer(p.Content);
                         // A non-empty string from the dialer is an error message, shown to the user.
                         if (dialerErr.Length > 0)

@@ -235,7 +235,7 @@ namespace CalvaNo.Views
             if (_isNewSermon && Device.RuntimePlatform == "Android") 
             {
                 var root = new MainPage();
-                root.CurrentPage = root.Children[1]; //Sermons
+                root.CurrentPage = root.Children[(int)ChurchMenuViewModel.TabIdxEnum.Messages]; //Sermons
                 Application.Current.MainPage = new NavigationPage(root);
             }
             MessagingCenter.Unsubscribe<NotesViewModel>(this, "ConfirmRemoveHighlighting");
