@@ -66,7 +66,7 @@ namespace CalvaNo
 
             MessagingCenter.Subscribe<Object, NotificationParams>(this, "NotificationData", (sender, p) =>
             {
-                var check = ((NavigationPage)((MultiPage<Page>)(TabbedPage)Current.MainPage).CurrentPage).CurrentPage.GetType().Name == "Notes";
+                var check = ((NavigationPage)((TabbedPage)Current.MainPage).CurrentPage).CurrentPage.GetType().Name == "Notes";
             });
 
             //Initialize table structures for all Models in the LocalSqlite folder WITHOUT seeding test data

@@ -269,7 +269,7 @@ namespace CalvaNo.Services
                     // Epoch seconds are counted from midnight 1970-01-01 UTC; for example 86400
                     // gives 01/02/70.
                     var dt = new DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc);
-                    dt = dt.AddSeconds((double)sermon.UnixTimeStamp);
+                    dt = dt.AddSeconds(sermon.UnixTimeStamp);
                     sortDate = dt.ToString("MM/dd/yy");
                 }
             }

@@ -14,7 +14,7 @@ namespace CalvaNo.UserControls
             HasShadow = Device.RuntimePlatform == "iOS" ? false : true;
             Padding = new Thickness(5);
             BorderColor = (Color)p.AppColor;
-            BackgroundColor = (Color)(Color)Application.Current.Resources["viewBackgroundColor"];
+            BackgroundColor = (Color)Application.Current.Resources["viewBackgroundColor"];
             CornerRadius = 10;
             Content = p.Content;
 
