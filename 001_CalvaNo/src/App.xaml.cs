@@ -30,9 +30,8 @@ namespace CalvaNo
                             DependencyService.Get<ILocalDBHelper>().GetLocalPath("LanviZa.db3")
                             , storeDateTimeAsTicks: true);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        var message = ex.Message;
                     }
                 }
                 return localAsyncDB;
@@ -51,9 +50,8 @@ namespace CalvaNo
                             DependencyService.Get<ILocalDBHelper>().GetLocalPath("LanviZa.db3")
                             , storeDateTimeAsTicks: true);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        var message = ex.Message;
                     }
                 }
                 return localDB;

@@ -119,7 +119,7 @@ namespace CalvaNo.Helpers
 
             if (CrossConnectivity.Current.IsConnected)
             {
-                return result = await _client.GetStreamAsync(url);
+                return await _client.GetStreamAsync(url);
             }
 
             return result;
@@ -211,9 +211,8 @@ namespace CalvaNo.Helpers
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    var errMsg = ex.Message;
                 }
             }
 
@@ -244,9 +243,8 @@ namespace CalvaNo.Helpers
                         }
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    var errMsg = ex.Message;
                 }
             }
 

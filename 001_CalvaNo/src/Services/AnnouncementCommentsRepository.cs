@@ -39,8 +39,7 @@ namespace CalvaNo.Services
 
         public async Task<string> UpdateAsync(AnnouncementComment data)
         {
-            var r = await SermonNotesAPI.UpdateDataReturnTypeAsync<AnnouncementComment, String>("/api/Announcements/Comment", data);
-            return r;
+            return await SermonNotesAPI.UpdateDataReturnTypeAsync<AnnouncementComment, String>("/api/Announcements/Comment", data);
         }
         #endregion
     }

@@ -30,8 +30,7 @@ namespace CalvaNo.Services
 
         public async Task<Announcement> GetAsync(String id)
         {
-            var data = await SermonNotesAPI.GetDataAsync<Announcement>("/api/Announcements/Announcement?cg=" + Settings.ActiveCG + "&id=" + id);
-            return data;
+            return await SermonNotesAPI.GetDataAsync<Announcement>("/api/Announcements/Announcement?cg=" + Settings.ActiveCG + "&id=" + id);
         }
 
         public async Task<ObservableRangeCollection<Grouping<Int32, AnnouncementsMenuItem>>> GetMenuAsync()
@@ -57,8 +56,7 @@ namespace CalvaNo.Services
             // and non-empty.
             data.HasNotif = data.Notif != null && data.Notif.Length > 0;
 
-            var r = await SermonNotesAPI.UpdateDataReturnTypeAsync<Announcement, String>("/api/Announcements/Announcement", data);
-            return r;
+            return await SermonNotesAPI.UpdateDataReturnTypeAsync<Announcement, String>("/api/Announcements/Announcement", data);
         }
         #endregion
     }

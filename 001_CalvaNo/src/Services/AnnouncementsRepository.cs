@@ -18,8 +18,7 @@ namespace CalvaNo.Services
         #region IAnnouncementsRepository implementation
         public async Task<Announcement> GetAsync(String id)
         {
-            var data = await SermonNotesAPI.GetDataAsync<Announcement>("/api/Announcements/Announcement?cg=" + Settings.ActiveCG + "&id=" + id);
-            return data;
+            return await SermonNotesAPI.GetDataAsync<Announcement>("/api/Announcements/Announcement?cg=" + Settings.ActiveCG + "&id=" + id);
         }
 
         public async Task<ObservableRangeCollection<AnnouncementsMenuItem>> GetMenuAsync()

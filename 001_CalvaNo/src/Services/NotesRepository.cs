@@ -118,8 +118,7 @@ namespace CalvaNo.Services
         public async Task<List<SermonNotesDoc>> GetRemoteSermonNotesDocsAsync()
         {
 
-            var noteDocs = await SermonNotesAPI.GetListAsync<SermonNotesDoc>("/api/Sermons/SermonNotesList?mg=" + Settings.MG + "&email=" + Settings.Email);
-			return noteDocs;
+            return await SermonNotesAPI.GetListAsync<SermonNotesDoc>("/api/Sermons/SermonNotesList?mg=" + Settings.MG + "&email=" + Settings.Email);
 
         }
 		public async Task<FileContentResult> GetRemoteSermonNotesPDFByteArrayAsync(int sermonID)
@@ -133,13 +132,11 @@ namespace CalvaNo.Services
 			// A sermon with no CG falls back to the active CG, both in the query and in the
 			// composite ID.
 			var cg = sermon.CG == null ? Settings.ActiveCG : sermon.CG;
-            var videoURL = await SermonNotesAPI.GetURLAsync<string>("/api/Sermons/VideoURL?cg=" + cg + "&id=" + cg + "_sermon_" + sermon.ID.ToString());
-			return videoURL;
+            return await SermonNotesAPI.GetURLAsync<string>("/api/Sermons/VideoURL?cg=" + cg + "&id=" + cg + "_sermon_" + sermon.ID.ToString());
         }
         public async Task<List<SQLiteSermon>> GetUnsyncedLocalSermonIDsAsync()
         {
-			var unsyncedNoteIDs = await App.LocalAsyncDB.Table<SQLiteSermon>().Where(x => x.IsModified == 1).ToListAsync();
-			return unsyncedNoteIDs;
+			return await App.LocalAsyncDB.Table<SQLiteSermon>().Where(x => x.IsModified == 1).ToListAsync();
         }
         public async Task<List<SermonNotesDoc>> GetUnsyncedRemoteSermonNotesDocsAsync()
         {
@@ -152,8 +149,7 @@ namespace CalvaNo.Services
             else
                 ts = await App.LocalAsyncDB.ExecuteScalarAsync<long>("SELECT MAX(UnixTimeStamp) FROM Sermons");
 
-            var noteDocs = await SermonNotesAPI.GetListAsync<SermonNotesDoc>("/api/Sermons/UnsyncedSermonNotes?mg=" + Settings.MG + "&ts=" + ts.ToString());
-            return noteDocs;
+            return await SermonNotesAPI.GetListAsync<SermonNotesDoc>("/api/Sermons/UnsyncedSermonNotes?mg=" + Settings.MG + "&ts=" + ts.ToString());
         }
 		public async Task SyncRemoteSermonNotesDocsAsync()
         {

@@ -12,8 +12,7 @@ namespace CalvaNo.Services
     {
         public async Task<string> AddPrayerRequestAsync(Prayer data)
         {
-            var id = await SermonNotesAPI.UpdateDataReturnTypeAsync<Prayer,string>("/api/PrayerRequests/NewPrayerRequest", data);
-            return id;
+            return await SermonNotesAPI.UpdateDataReturnTypeAsync<Prayer,string>("/api/PrayerRequests/NewPrayerRequest", data);
         }
         public async Task DeleteCommentAsync(string id)
         {
@@ -67,13 +66,11 @@ namespace CalvaNo.Services
         }
         public async Task<string> SubmitPrayerRequestAsync(Prayer data)
         {
-            var id = await SermonNotesAPI.UpdateDataReturnTypeAsync<Prayer, string>("/api/PrayerRequests/PrayerRequest", data);
-            return id;
+            return await SermonNotesAPI.UpdateDataReturnTypeAsync<Prayer, string>("/api/PrayerRequests/PrayerRequest", data);
         }
         public async Task<string> UpdateCommentAsync(PrayerComment data)
         {
-            var id = await SermonNotesAPI.UpdateDataReturnTypeAsync<PrayerComment,string>("/api/PrayerRequests/Comment", data);
-            return id;
+            return await SermonNotesAPI.UpdateDataReturnTypeAsync<PrayerComment,string>("/api/PrayerRequests/Comment", data);
 
         }
     }

@@ -8,14 +8,12 @@ namespace CalvaNo.UserControls
         {
             // Application resources must already hold "viewTextColor" as a Color, or the lookup or
             // cast throws while constructing the label.
-            var title = new T { Text = text, TextColor = (Color)Application.Current.Resources["viewTextColor"], VerticalOptions = LayoutOptions.Center };
-            Label = title;
+            Label = new T { Text = text, TextColor = (Color)Application.Current.Resources["viewTextColor"], VerticalOptions = LayoutOptions.Center };
         }
 
         public CustomLabel(LabelParams p)
         {
-            var title = new T { Text = p.Text, TextColor = (Color)Application.Current.Resources["viewTextColor"], VerticalOptions = LayoutOptions.Center };
-            Label = title;
+            Label = new T { Text = p.Text, TextColor = (Color)Application.Current.Resources["viewTextColor"], VerticalOptions = LayoutOptions.Center };
         }
 
         public Label Label { get; set; }

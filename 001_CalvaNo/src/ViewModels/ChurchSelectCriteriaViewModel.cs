@@ -223,7 +223,9 @@ namespace CalvaNo.ViewModels
                         ErrMsg = "Your location is not available...";
                     else
                     {
-                        var reply = await _repo.GetChurchesAsync
+                        // The list is stored before the count check, so the view can read it from
+                        // Churches when the "Churches" message arrives.
+                        Churches = await _repo.GetChurchesAsync
                             (new ChurchSearchParams()
                                 {
                                     MG = Settings.MG.Length == 0 ? null : Settings.MG,
@@ -232,10 +234,6 @@ namespace CalvaNo.ViewModels
                                     Longitude = Convert.ToDecimal(location.Longitude),
                                     Miles = 50
                                 });
-
-                        // The list is stored before the count check, so the view can read it from
-                        // Churches when the "Churches" message arrives.
-                        Churches = reply;
 
                         // Churches in range?
                         if (Churches == null || Churches.Count == 0)
@@ -302,15 +300,13 @@ namespace CalvaNo.ViewModels
                     IsBusy = true;
                 });
 
-                var reply = await _repo.GetChurchesAsync
+                Churches = await _repo.GetChurchesAsync
                     (new ChurchSearchParams()
                         {
                             MG = Settings.MG.Length == 0 ? null : Settings.MG,
                             SearchType = "1",
                             ZIPCode = zipCode
                         });
-
-                Churches = reply;
 
                 // Churches in range?
                 if (Churches == null || Churches.Count == 0)

@@ -226,8 +226,7 @@ namespace CalvaNo.ViewModels
                 await _repo.AddLocalSermonAsync(rem);
             }
 
-            var d = await _repo.GetLocalSermonAsync(sermonID);
-            Sermon = d;
+            Sermon = await _repo.GetLocalSermonAsync(sermonID);
         }
 
         public async Task GetVideoURLAsync(Sermon sermon)

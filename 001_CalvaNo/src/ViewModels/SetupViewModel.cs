@@ -80,8 +80,7 @@ public class SetupViewModel : BaseLoginViewModel
                     if (user.Email == null)
                     {
                         // We did not get the users email, so will confim that this id is associated with an email.
-                        var iEmail = await _repo.GetAppleEmail(user.Id);
-                        SignInParams.Email = iEmail;
+                        SignInParams.Email = await _repo.GetAppleEmail(user.Id);
                         // Apple may send the e-mail only once, so a missing stored e-mail for this
                         // Apple id stops sign-in here.
                         if (SignInParams.Email == null || SignInParams.Email.Length == 0)

@@ -53,7 +53,7 @@ namespace CalvaNo.Views
                 var result = await DisplayAlert("Location Permission Required", "You must allow the application to access your location to use this feature.  Allow access?", "Yes", "No");
                 if(result)
                 {
-                    var status = await Plugin.Permissions.CrossPermissions.Current.RequestPermissionsAsync(Plugin.Permissions.Abstractions.Permission.Location);
+                    await Plugin.Permissions.CrossPermissions.Current.RequestPermissionsAsync(Plugin.Permissions.Abstractions.Permission.Location);
                     _vm.SearchByLocation.Execute(null);
                 }
             });

@@ -21,8 +21,7 @@ namespace CalvaNo.Views
 			InitializeComponent();
 			BindingContext = _vm;
 
-			Page _this = this;
-			Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(_this.On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
+			Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<Xamarin.Forms.PlatformConfiguration.iOS>(), true);
 			NavigationPage.SetHasNavigationBar(this, false);
 			// Phones get Medium text and tablets Large, shared by all four button labels.
 			NamedSize ns = Xamarin.Forms.Device.Idiom == TargetIdiom.Phone ? NamedSize.Medium : NamedSize.Large;
