@@ -22,10 +22,8 @@ namespace CalvaNo.Droid.CustomRenderers
 
             if (Element != null)
             {
-                // The cast depends on this renderer being exported only for CustomEditor. The
-                // placeholder becomes a light grey native hint.
-                var element = (CustomEditor)Element;
-                Control.Hint = element.Placeholder;
+                // The placeholder becomes a light grey native hint.
+                Control.Hint = Element.Placeholder;
                 Control.SetHintTextColor(Color.LightGray);
             }
         }

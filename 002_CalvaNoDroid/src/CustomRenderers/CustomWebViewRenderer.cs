@@ -101,7 +101,7 @@ namespace CalvaNo.Droid.CustomRenderers
         {
             if (customWebViewRenderer != null && customWebViewRenderer.TryGetTarget(out CustomWebViewRenderer renderer))
             {
-                (renderer.Element as CustomWebView).InvokeSaveAction((data));
+                (renderer.Element as CustomWebView).InvokeSaveAction(data);
             }
         }
     }
