@@ -48,7 +48,7 @@ namespace CalvaNo.Views {
                 {
                     // Email is read from the view model that the entry is bound to, so the next
                     // page gets the address as typed.
-                    this.Navigation.PushAsync(new EmailSignIn(this._vm.SignInParams.Email)); ;
+                    this.Navigation.PushAsync(new EmailSignIn(this._vm.SignInParams.Email));
                 }
                 else
                 {
